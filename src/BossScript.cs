@@ -162,8 +162,8 @@ public class BossScript : EnemyScript {
         // frame 15 * 0.0333 = 0.4995 s.
         pRotateAnimStep1Time = pMotherShipProps["RotateAnimStep1Frame"].i*0.0333f;
         pRotateAnimStep2Time = pMotherShipProps["RotateAnimStep2Frame"].i*0.0333f;
-        pDoughRollerHitTime = pMotherShipProps["DoughRoller"].d["HitFrame"].i*0.0333f;
-        // The grab and throw timers count down from the clip length, so an event at frame F fires
+        pDoughRollerHitTime = pAnimMesh.animation["Phase2WhackRoller"].length - pMotherShipProps["DoughRoller"].d["HitFrame"].i*0.0333f;
+        // The whack, grab and throw timers count down from the clip length, so an event at frame F fires
         // when the timer passes length - F/30. Example: a 2 s clip with frame 30 gives 1.001.
         pGrabRollerFrame = pAnimMesh.animation["Phase2GrabRoller"].length - pMotherShipProps["DoughRoller"].d["GrabRollerFrame"].i*0.0333f;
         pGrabCherryFrame = pAnimMesh.animation["Phase2GrabCherry"].length - pMotherShipProps["CherryBomb"].d["GrabCherryFrame"].i*0.0333f;
@@ -667,8 +667,8 @@ public class BossScript : EnemyScript {
                 pWhackRollerTime -= Time.deltaTime;
                 
                 // Player damage is applied once, on the frame the whack timer passes the
-                // configured hit frame. The timer counts down from the clip length, so HitFrame is
-                // measured from the end of the clip.
+                // configured hit frame. The timer counts down from the clip length, and the hit time
+                // was converted to match it.
                 if (oldFrame >= pDoughRollerHitTime && pDoughRollerHitTime > pWhackRollerTime) {
                     GameData.player.playerScript.Damage(pMotherShipProps["DoughRoller"].d["Damage"].f * pDiffSetting["DamageMultiplier"].f);
                     Scripts.audioManager.PlaySFX("MotherShip", "MotherShipPhase2Taunt");

@@ -130,7 +130,7 @@ public class BulletScript : MonoBehaviour{
                     Debug.LogError("Expected enemyscript on object: " + pRayHit.collider.transform.parent.gameObject.name);
                 }
                 EnemyScript.BulletHitType hitType = enemyScript.SpecificBulletHit(damageInfo);
-                if(hitType == EnemyScript.BulletHitType.NONE){
+                if(hitType == EnemyScript.BulletHitType.FLESH){
                     // Shotgun pellets skip the flesh sound once the enemy already has more than 5
                     // audio sources, which keeps one blast from stacking sounds.
                     if(pBulletType != "Shotgun" || enemyScript.gameObject.GetComponents<AudioSource>().Length <= 5){
@@ -142,7 +142,7 @@ public class BulletScript : MonoBehaviour{
                 
                 if(killCamEnemy != null && enemyScript == killCamEnemy){
                     // Don't do anything at this point... We will do a full kill shot soon, which will spawn much nastier blood!
-                }else if(hitType == EnemyScript.BulletHitType.NONE){
+                }else if(hitType == EnemyScript.BulletHitType.FLESH){
                     GameObject bloodSplat = Loader.LoadGameObject("Shared", "Effects/BloodHit" + Random.Range(1, 5));
                     bloodSplat.transform.position = pRayHit.point;
                     // The spray points back along the bullet path, with random tilt and yaw so

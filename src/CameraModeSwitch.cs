@@ -100,7 +100,7 @@ public class CameraModeSwitch : MonoBehaviour
             Vector3 forwardPos = pFPSCam.transform.position + cameraRay.direction * 1000;
 
             // Store animation time
-            if (pFPSCam.transform.Find("CandyArms_Prefab").gameObject.animation.name == ("Idle" + GameData.player.playerScript.BFG + GameData.player.playerScript.Grenade))
+            if (pFPSCam.transform.Find("CandyArms_Prefab").gameObject.animation.IsPlaying("Idle" + GameData.player.playerScript.BFG + GameData.player.playerScript.Grenade))
             {
                 pAnimTimeFPS = pFPSCam.transform.Find("CandyArms_Prefab").gameObject.animation["Idle" + GameData.player.playerScript.BFG + GameData.player.playerScript.Grenade].time;
 
@@ -195,7 +195,7 @@ public class CameraModeSwitch : MonoBehaviour
             Vector3 forwardPos = pCam.transform.position + cameraRay.direction * 1000;
 
             // Store animation time
-            if (pTPSPlayer.animation.name == ("Idle" + GameData.player.playerScript.BFG + GameData.player.playerScript.Grenade))
+            if (pTPSPlayer.animation.IsPlaying("Idle" + GameData.player.playerScript.BFG + GameData.player.playerScript.Grenade))
             {
                 pAnimTime = pTPSPlayer.animation["Idle" + GameData.player.playerScript.BFG + GameData.player.playerScript.Grenade].time;
             }

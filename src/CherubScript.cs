@@ -363,11 +363,9 @@ public class CherubScript : EnemyFloatScript {
     protected override void SpecificFloatEvasionComplete() {
         if( pCanSeePlayer && !pIsPlayerDead ) {
             if( pDistToPlayerSQR <= pRangedRangeSQR ) {
-                // This branch differs from ReEvaluateState in one way: inside melee range after an
-                // evasion it starts a shot at once, even if the cooldown has not expired.
                 if( pDistToPlayerSQR <= pMeleeRangeSQR ) {
                     StopMovement();
-                    PrepareFireArrow();
+                    pAnimMesh.animation.CrossFade( "Idle", .2f );
                     pOrientToPlayer = true;
                     pState = STATE.IDLEANDFIRE;
                 }

@@ -152,7 +152,8 @@ public class GameData {
         invertMouse = Globals["InvertMouse"].b;
         LastView = Globals["LastViewMode"].s;
 
-        // Weapons are added without clearing first, so running this twice gives duplicate entries.
+        // The list is cleared first, so running this twice gives no duplicate entries.
+        player.obtainedWeapons.Clear();
         foreach(DicEntry lEntry in Globals["ObtainedWeapons"].l)
         {
             player.obtainedWeapons.Add(lEntry.s);

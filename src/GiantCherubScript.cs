@@ -306,9 +306,8 @@ public class GiantCherubScript : EnemyScript
 				vector.Normalize();
 				base.rigidbody.AddForceAtPosition(vector * this.pMoveSpeed, base.rigidbody.worldCenterOfMass);
 			}
-			// Damps velocity while farther than 5 units from the target; the inner test against 3
-			// units is always true here, so the factor is always 0.9.
-			if (vector.sqrMagnitude > 25f)
+			// Damps velocity within 5 units of the target, harder within 3 units.
+			if (vector.sqrMagnitude < 25f)
 			{
 				if (vector.sqrMagnitude > 9f)
 				{

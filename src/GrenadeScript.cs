@@ -38,9 +38,8 @@ public class GrenadeScript : MonoBehaviour
         
         foreach(Collider lHitCollider in lHitColliders)
         {
-            // This multiplies the shared damage field and writes the result back into it, so each
-            // collider's damage builds on the previous one's value rather than on the base damage.
-            lDamageInfo.damage = Vector3.Distance(lHitCollider.transform.position, transform.position) * 0.1f * lDamageInfo.damage;
+            // Each collider's damage starts from the egg's base damage.
+            lDamageInfo.damage = Vector3.Distance(lHitCollider.transform.position, transform.position) * 0.1f * Data.Shared["Weapons"].d["EasterEgg"].d["Damage"].f;
 
             lHitCollider.SendMessageUpwards("Damage", lDamageInfo, SendMessageOptions.DontRequireReceiver);
             GameObject lHitFx = Loader.LoadGameObject("Shared", "Effects/BloodHit" + Random.Range(1, 5));

@@ -350,6 +350,7 @@ public class GumshipWeaponScript : MonoBehaviour
 		if (pRocketLauncherOverheated == false)
 		{
 			pRocketLauncherHeat -= pRocketLauncherData.d["cooldown"].f * Time.deltaTime;
+			pRocketLauncherHeat = Mathf.Clamp(pRocketLauncherHeat, 0.0f, 1.0f);
 		}
 		else
 		{

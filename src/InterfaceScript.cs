@@ -900,8 +900,7 @@ public class InterfaceScript : MonoBehaviour
         
         interfacePanelScript.miniMap.mapSystemObject.SetActive(false);        
         interfacePanel.SetActive(false);
-        // This clears lowHealth. The value is restored only if something sets it again before
-        // unpause.
+        // This clears lowHealth; unpause restores it from the player's health.
         LowHealth(false);
         
         pausePanel.SetActive(true);
@@ -921,10 +920,9 @@ public class InterfaceScript : MonoBehaviour
         controlsPanel.SetActive(false);
 
         interfacePanel.SetActive(true);
-        // The flag is cleared first because pause turned the overlay off through LowHealth(false).
-        // Calling it again with true restores the overlay and heartbeat that were showing before
-        // the pause.
-        if (lowHealth == true)
+        // Pause turned the overlay off through LowHealth(false). If health is still low, calling it
+        // again with true restores the overlay and heartbeat that were showing before the pause.
+        if (GameData.player.health <= 20.0f)
         {
             lowHealth = false;
             LowHealth(true);
@@ -1228,10 +1226,9 @@ public class InterfaceScript : MonoBehaviour
         
         while (i > 0)
         {
-            // Each step multiplies the running volume by a shrinking factor, so the fade
-            // compounds: starting at 1.0 it goes 0.99, then 0.9702, then about 0.941, and it
-            // reaches near silence well before the last step.
-            musicVolume *= i * 0.01f;
+            // Each step scales the starting volume, so the fade is even: starting at 1.0 it
+            // goes 0.99, then 0.98, then 0.97, down to 0.01 at the last step.
+            musicVolume = Data.Shared["Misc"].d["MusicVolume"].f * i * 0.01f;
 
             Scripts.audioManager.SetMusicVolume(musicVolume);
             

@@ -751,10 +751,9 @@ public class PlayerScript : PlayerBaseScript
 					pCurrentWep = GameData.player.TPSWeapons[pCurrentWeaponID - 1];
 				}
 				
-				// The FPS switch clip plays at speed 2.5 but the wait divides its length by 1.5,
-				// so the flag clears somewhat after the clip ends. For example, a 1.5 s clip ends
-				// after 0.6 s and the flag clears at 1.0 s.
-				if(pSwitchWeaponTimer >= pAnimFPS["SwitchWeapon" + BFG].length / 1.5f)
+				// The FPS switch clip plays at speed 2.5, so the flag clears when the clip ends.
+				// For example, a 1.5 s clip ends after 0.6 s.
+				if(pSwitchWeaponTimer >= pAnimFPS["SwitchWeapon" + BFG].length / 2.5f)
 				{
 					pIsChangingWeapon = false;
 					pSwitchWeaponTimer = 0;
@@ -1397,7 +1396,7 @@ public class PlayerScript : PlayerBaseScript
 				}
 				GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact") as GameObject;
 				tImpactEffect.transform.position = tCollider.transform.position;
-				tImpactEffect.transform.rotation = Quaternion.LookRotation(transform.position);
+				tImpactEffect.transform.rotation = Quaternion.LookRotation(transform.position - tCollider.transform.position);
 				tImpactEffect.transform.parent = tCollider.transform;
 				
 				Destroy(tImpactEffect, tImpactEffect.GetComponent<ParticleSystem>().duration);
@@ -1446,7 +1445,7 @@ public class PlayerScript : PlayerBaseScript
 				}
 				GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact") as GameObject;
 				tImpactEffect.transform.position = tCollider.transform.position;
-				tImpactEffect.transform.rotation = Quaternion.LookRotation(transform.position);
+				tImpactEffect.transform.rotation = Quaternion.LookRotation(transform.position - tCollider.transform.position);
 				tImpactEffect.transform.parent = tCollider.transform;
 				
 				Destroy(tImpactEffect, tImpactEffect.GetComponent<ParticleSystem>().duration);
@@ -1701,7 +1700,7 @@ public class PlayerScript : PlayerBaseScript
 			pAnim.CrossFade("Throw" + BFG + Grenade, 0.1f);
 			// The egg spawns partway through the throw clip: 0.7 s before its end in third person
 			// and 0.4 s before in first person.
-			yield return new WaitForSeconds(pAnim["Throw" + BFG].length - 0.7f);
+			yield return new WaitForSeconds(pAnim["Throw" + BFG + Grenade].length - 0.7f);
 		}
 		if(isInFirstPerson)
 		{

@@ -1,0 +1,177 @@
+// Stand-in for the Unity engine (UnityEngine.Renderer, Material, Texture, Texture2D): held drawing state; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		private Material[] pMaterials;
+		private bool pOwnMaterials;   // the materials are this renderer's own instances (Unity's .material rule)
+
+		// Local box of the mesh; content may set it, else a unit box at the object's origin.
+		internal Vector3 boundsCenter = Vector3.zero;
+		internal Vector3 boundsSize = Vector3.one;
+
+		public bool enabled { get; set; } = true;
+
+		// World box: the local box moved to the transform and scaled by the whole hierarchy's scale.
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 tScale = Vector3.one;
+				for (Transform t = transform; t != null; t = t.parent)
+					tScale = Vector3.Scale(tScale, t.localScale);
+				Vector3 tSize = Vector3.Scale(boundsSize, tScale);
+				return new Bounds(transform.TransformPoint(boundsCenter), new Vector3(Mathf.Abs(tSize.x), Mathf.Abs(tSize.y), Mathf.Abs(tSize.z)));
+			}
+		}
+
+		// Art is not here: a renderer starts with one blank material of its own.
+		private Material[] Materials
+		{
+			get
+			{
+				if (pMaterials == null)
+				{
+					pMaterials = new Material[] { new Material("Default-Material") };
+					pOwnMaterials = true;
+				}
+				return pMaterials;
+			}
+		}
+
+		public Material sharedMaterial
+		{
+			get { return Materials.Length > 0 ? Materials[0] : null; }
+			set { SetFirst(value, false); }
+		}
+
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])Materials.Clone(); }
+			set { pMaterials = (Material[])value.Clone(); pOwnMaterials = false; }
+		}
+
+		// Reading gives this renderer's own copies (made on first read); writing makes the given ones its own.
+		public Material material
+		{
+			get { MakeOwn(); return sharedMaterial; }
+			set { SetFirst(value, true); }
+		}
+
+		public Material[] materials
+		{
+			get { MakeOwn(); return sharedMaterials; }
+			set { pMaterials = (Material[])value.Clone(); pOwnMaterials = true; }
+		}
+
+		private void SetFirst(Material m, bool own)
+		{
+			if (Materials.Length == 0)
+				pMaterials = new Material[1];
+			pMaterials[0] = m;
+			pOwnMaterials = own;
+		}
+
+		private void MakeOwn()
+		{
+			if (pOwnMaterials)
+				return;
+			Material[] tMats = Materials;
+			for (int i = 0; i < tMats.Length; i++)
+				if (tMats[i] != null)
+					tMats[i] = new Material(tMats[i]);
+			pOwnMaterials = true;
+		}
+
+		// A copy shares the original's materials until it asks for its own.
+		internal override void CopiedFrom(Component source)
+		{
+			if (pMaterials != null)
+				pMaterials = (Material[])pMaterials.Clone();
+			pOwnMaterials = false;
+		}
+	}
+
+	public class Material : Object
+	{
+		private Dictionary<string, Color> pColors = new Dictionary<string, Color>();
+		private Dictionary<string, Texture> pTextures = new Dictionary<string, Texture>();
+		private Dictionary<string, Vector2> pOffsets = new Dictionary<string, Vector2>();
+
+		internal Material(string name)
+		{
+			this.name = name;
+		}
+
+		public Material(Material source)
+		{
+			name = source.name + " (Instance)";
+			pColors = new Dictionary<string, Color>(source.pColors);
+			pTextures = new Dictionary<string, Texture>(source.pTextures);
+			pOffsets = new Dictionary<string, Vector2>(source.pOffsets);
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+
+		public void SetColor(string propertyName, Color color) { pColors[propertyName] = color; }
+		public void SetTexture(string propertyName, Texture texture) { pTextures[propertyName] = texture; }
+		public void SetTextureOffset(string propertyName, Vector2 offset) { pOffsets[propertyName] = offset; }
+
+		// Unset colours are white, unset textures null, unset offsets zero.
+		public Color GetColor(string propertyName)
+		{
+			Color c;
+			return pColors.TryGetValue(propertyName, out c) ? c : Color.white;
+		}
+
+		public Texture GetTexture(string propertyName)
+		{
+			Texture t;
+			return pTextures.TryGetValue(propertyName, out t) ? t : null;
+		}
+
+		public Vector2 GetTextureOffset(string propertyName)
+		{
+			Vector2 v;
+			return pOffsets.TryGetValue(propertyName, out v) ? v : new Vector2(0f, 0f);
+		}
+	}
+
+	public class Texture : Object
+	{
+		public int width { get; protected set; }
+		public int height { get; protected set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		private Dictionary<long, Color> pPixels = new Dictionary<long, Color>();
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+
+		// Pixels never set are white.
+		public Color GetPixel(int x, int y)
+		{
+			Color c;
+			return pPixels.TryGetValue(Key(x, y), out c) ? c : Color.white;
+		}
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			pPixels[Key(x, y)] = color;
+		}
+
+		private static long Key(int x, int y)
+		{
+			return ((long)x << 32) | (uint)y;
+		}
+	}
+}
