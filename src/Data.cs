@@ -19,6 +19,8 @@ public static class Data
 	public static bool cheats;
 	public static bool debug;
 	public static bool retried;
+	// Set by the menu's StartGame: the level then gives the new run's player its costume's weapon.
+	public static bool newRun;
 	public static bool skipToChallenges;
 	public static bool raceInProgress;
 	
@@ -118,6 +120,7 @@ public static class Data
 		cheats = false;
 		debug = false;
 		retried = false;
+		newRun = false;
 		skipToChallenges = false;
 		raceInProgress = false;
 		

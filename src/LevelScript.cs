@@ -265,6 +265,14 @@ public class LevelScript : MonoBehaviour
             }
         }
 
+        // A new run's player starts with its costume's weapon; a retry or the next level keeps the
+        // current one.
+        if (Data.newRun)
+        {
+            Data.newRun = false;
+            GameData.player.playerScript.SetDefaultWeapon();
+        }
+
         // Managers
         GameObject pickUpManager = new GameObject("PickUpManager");
         pPickUpManager = pickUpManager.AddComponent<PickUpManager>();

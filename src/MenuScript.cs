@@ -31,6 +31,7 @@ public class MenuScript : MonoBehaviour
 	public void StartGame()
 	{
 		GameData.player.NewGame();
+		Data.newRun = true;
 		Data.scene = "Level";
 		// GameData.Start adds the shared and level bundles for the loading scene.
 		GameData.Start();

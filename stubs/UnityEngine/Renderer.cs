@@ -27,14 +27,19 @@ namespace UnityEngine
 			}
 		}
 
-		// Art is not here: a renderer starts with one blank material of its own.
+		// Art is not here: a renderer starts with one blank material of its own; a placeholder's (a mesh whose
+		// submeshes are not known) with a few, so code that fills a multi-material mesh's slots runs through.
+		private const int PlaceholderSlots = 4;
+
 		private Material[] Materials
 		{
 			get
 			{
 				if (pMaterials == null)
 				{
-					pMaterials = new Material[] { new Material("Default-Material") };
+					pMaterials = new Material[(object)owner != null && owner.placeholder ? PlaceholderSlots : 1];
+					for (int i = 0; i < pMaterials.Length; i++)
+						pMaterials[i] = new Material("Default-Material");
 					pOwnMaterials = true;
 				}
 				return pMaterials;
