@@ -61,6 +61,8 @@ namespace UnityEngine
 	{
 		private List<AnimationState> pStates = new List<AnimationState>();
 		private AnimationClip pClip;
+		// Set once the default clip has played by itself or a script has played or stopped a clip.
+		private bool pStarted;
 
 		public WrapMode wrapMode { get; set; }
 
@@ -114,6 +116,7 @@ namespace UnityEngine
 			AnimationState tState = this[animation];
 			if (tState == null)
 				return false;
+			pStarted = true;
 			foreach (AnimationState tOther in pStates)
 				if (tOther != tState)
 					StopState(tOther);
@@ -132,6 +135,7 @@ namespace UnityEngine
 
 		public void Stop()
 		{
+			pStarted = true;
 			foreach (AnimationState tState in pStates)
 				StopState(tState);
 		}
@@ -163,9 +167,15 @@ namespace UnityEngine
 		{
 			foreach (Animation tAnim in Runtime.FindAll<Animation>())
 				if (tAnim.enabled)
+				{
+					// Like Unity's playAutomatically: the default clip starts when the object first runs.
+					if (!tAnim.pStarted && tAnim.pClip != null)
+						tAnim.Play();
+					tAnim.pStarted = true;
 					foreach (AnimationState tState in tAnim.pStates.ToArray())
 						if (tState.playing)
 							tState.Advance(dt);
+				}
 		}
 
 		private static void StopState(AnimationState state)

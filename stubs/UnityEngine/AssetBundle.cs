@@ -140,6 +140,7 @@ namespace UnityEngine
 				MeshCollider c = tGO.AddComponent<MeshCollider>();
 				c.center = Vec(e, "center", Vector3.zero);
 				c.size = Vec(e, "size", Vector3.one);
+				c.sizeSet = true;
 				c.isTrigger = Bool(e, "isTrigger", false);
 			}
 			if (aNode.TryGetProperty("renderer", out e) && e.ValueKind != JsonValueKind.False)

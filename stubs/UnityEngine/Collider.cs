@@ -96,14 +96,22 @@ namespace UnityEngine
 	{
 		public bool convex { get; set; }
 
-		// There are no meshes here: the mesh is taken as a box of this size and centre (a unit box unless content says otherwise).
+		// There are no meshes here: the mesh is taken as a box of this size and centre; unless content says
+		// otherwise, the box of the object's renderer, or a unit box.
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
+		internal bool sizeSet;
 
 		internal override void LocalBox(out Vector3 aCenter, out Vector3 aSize)
 		{
 			aCenter = center;
 			aSize = size;
+			Renderer tRenderer = sizeSet ? null : gameObject.GetComponent<Renderer>();
+			if (tRenderer != null)
+			{
+				aCenter = tRenderer.boundsCenter;
+				aSize = tRenderer.boundsSize;
+			}
 		}
 	}
 }

@@ -137,6 +137,8 @@ namespace UnityEngine
 				}
 			}
 
+			// Scripts added or enabled since the first pass (by physics messages, say) start before their Update.
+			StartPass();
 			UpdatePass("Update");
 			CoroutinePass();
 			UpdatePass("LateUpdate");
@@ -220,23 +222,22 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- frame phases
 
-		// Start once, before the first Update, for enabled scripts on active scene objects
-		// (again for scripts that the Starts themselves add).
+		// Start once, before the first Update, for enabled scripts on active scene objects. Scripts that
+		// the Starts themselves add or enable wait for the next round, after those already waiting.
 		private static void StartPass()
 		{
 			for (int round = 0; round < 10; round++)
 			{
-				bool any = false;
-				foreach (MonoBehaviour b in behaviours.ToArray())
+				List<MonoBehaviour> waiting = behaviours.FindAll(b => !b.destroyed && !b.rtStarted && b.rtAwoken && b.enabled && IsLive(b.owner));
+				if (waiting.Count == 0)
+					break;
+				foreach (MonoBehaviour b in waiting)
 				{
-					if (b.destroyed || b.rtStarted || !b.rtAwoken || !b.enabled || !IsLive(b.owner))
+					if (b.destroyed || b.rtStarted || !b.enabled || !IsLive(b.owner))
 						continue;
 					b.rtStarted = true;
-					any = true;
 					Messages.Call(b, "Start");
 				}
-				if (!any)
-					break;
 			}
 		}
 
