@@ -24,8 +24,8 @@ public static class Scenes
 	private static void BuildGame()
 	{
 		Node(null, "Localization").AddComponent<Localization>();
+		Node(null, "TPSCamera").AddComponent<Camera>().tag = "MainCamera";   // there when the boot applies the saved quality
 		Node(null, "MenuScript").AddComponent<MenuScript>();
-		Node(null, "TPSCamera").AddComponent<Camera>().tag = "MainCamera";
 		Node(null, "AimTarget");
 		Node(null, "BlobShadowProjector").AddComponent<Projector>();
 
@@ -53,7 +53,7 @@ public static class Scenes
 		tIS.menuPanel = tMenu.menuPanel = tMenu.gameObject;
 		tMenu.interfaceScript = tIS;
 		tMenu.menuBackground1Panel = Node(tIS.menuPanel, "MenuBackground1Panel");
-		tMenu.swipe = Part<Animation>(tIS.menuPanel, "Swipe");
+		tMenu.swipe = Art(tIS.menuPanel, "Swipe").animation;
 		tMenu.logo = Node(tIS.menuPanel, "Logo", false);
 		tMenu.massacre = Part<TweenScale>(tIS.menuPanel, "Massacre", false).gameObject;
 		tMenu.three = Part<TweenScale>(tIS.menuPanel, "Three", false).gameObject;
@@ -173,6 +173,16 @@ public static class Scenes
 	private static T Part<T>(GameObject aParent, string aName, bool aActive = true) where T : Component
 	{
 		return Node(aParent, aName, aActive).AddComponent<T>();
+	}
+
+	// Art the scene holds (the swipe: a sprite with its animation clip), from a "Menu" bundle; when it is not there, a blank
+	// placeholder, whose animation plays a 1-second clip.
+	private static GameObject Art(GameObject aParent, string aName)
+	{
+		GameObject tObject = (GameObject)Object.Instantiate(AssetBundle.CreateFromFile("Menu").Load(aName, typeof(GameObject)));
+		tObject.name = aName;
+		tObject.transform.parent = aParent.transform;
+		return tObject;
 	}
 
 	// Buttons by name under aParent (NGUI sends their clicks to the interface); gives aParent back.

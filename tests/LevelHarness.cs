@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Starts a level as the game does: the host's scenes boot to the menu, the menu's StartGame goes through
+// the loading scene, and the level is played until it hands control over. Content from tests/content.
+public static class LevelHarness
+{
+	public static void Boot()
+	{
+		Runtime.Reset();
+		Data.Reset();
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+		Runtime.BundlesPath = Path.Combine(AppContext.BaseDirectory, "content");
+		Scenes.Register();
+		Runtime.LoadScene("Game");
+		Runtime.Step();
+	}
+
+	public static void StartLevel(int aLevel, string aDifficulty = "Easy")
+	{
+		Boot();
+		Data.level = aLevel;
+		GameData.difficulty = aDifficulty;
+		Scripts.menuScript.StartGame();
+		for (int i = 0; i < 500 && !(Scripts.levelScript != null && Data.pausingAllowed && !GameData.disableInput); i++)
+			Runtime.Step();
+	}
+}
