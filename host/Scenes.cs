@@ -83,7 +83,7 @@ public static class Scenes
 		Buttons(Window(tIS.selectDifficultyPanel, tRoot), "DifficultyEasyButton", "DifficultyAverageButton", "DifficultyHardButton", "DifficultyHeroicButton");
 		tIS.storyPanel = Buttons(Node(tAnchor, "StoryPanel", false), "StoryNextButton");
 		tIS.controlsPanel = Node(tAnchor, "ControlsPanel", false);
-		tIS.controlsButtons = Buttons(Node(Window(tIS.controlsPanel, tRoot), "ControlsButtons"), "ControlsCloseButton", "ControlsNextButton");
+		tIS.controlsButtons = Buttons(Node(Window(tIS.controlsPanel, tRoot), "ControlsButtons"), "ControlsCloseButton", "ControlsNextButton", "ToStartButton");
 		tIS.creditsPanel = Part<CreditsPanel>(tAnchor, "CreditsPanel", false).gameObject;
 		Buttons(Window(tIS.creditsPanel, tRoot), "BackButton", "ToStartButton");
 

@@ -41,6 +41,10 @@ public class CoreTests : IDisposable
 		Assert.False(Data.music);
 		Assert.True(Data.sfx);
 		Assert.Equal(new[] { "SubMachineGun", "Shotgun", "RocketLauncher", "Sniper" }, GameData.player.obtainedWeapons);
+
+		// Restoring again does not add the weapons a second time.
+		GameData.CopyFromGlobalsToGameData();
+		Assert.Equal(4, GameData.player.obtainedWeapons.Count);
 	}
 
 	[Fact]

@@ -36,6 +36,20 @@ public class MenuTests : IDisposable
 		return Scripts.interfaceScript;
 	}
 
+	// A click on a button that is on screen, then one frame.
+	private static void Press(string aButton)
+	{
+		Assert.True(GameObject.Find(aButton) != null, aButton + " is not on screen");
+		Steps.Run(aButton);
+	}
+
+	// A press that opens a window, and the window's tween to its end, which shows the window's content.
+	private static void Open(string aButton)
+	{
+		Press(aButton);
+		Steps.Run("wait:0.6");
+	}
+
 	private static float MusicVolume
 	{
 		get { return Data.Shared["Misc"].d["MusicVolume"].f; }
@@ -44,6 +58,16 @@ public class MenuTests : IDisposable
 	private static bool Shown(GameObject aPanel, string aChild)
 	{
 		return aPanel.transform.Find(aChild).gameObject.activeInHierarchy;
+	}
+
+	// The panels on screen, by name.
+	private static string ShownPanels(InterfaceScript aIS)
+	{
+		string tShown = "";
+		foreach (Transform tPanel in aIS.interfaceAnchor.transform)
+			if (tPanel.gameObject.activeSelf)
+				tShown += tPanel.name + " ";
+		return tShown;
 	}
 
 	private static void NoErrors()
@@ -89,17 +113,14 @@ public class MenuTests : IDisposable
 	public void NewGameGoesThroughCostumeLevelAndDifficultyAndTheStartFadeToTheLevelWithThatPlayer()
 	{
 		InterfaceScript tIS = StartToMenu(Path.Combine(AppContext.BaseDirectory, "example-bundles"));
-		Steps.Run("StartGameButton");
-		Steps.Run("wait:1");
+		Open("StartGameButton");
 		Assert.True(Shown(tIS.selectYourCostumePanel, "SelectYourCostumePanelContent"));
-		Steps.Run("SelectCandy2Outfit3Button");
-		Steps.Run("SelectCandy2Button");
-		Steps.Run("wait:1");
+		Press("SelectCandy2Outfit3Button");
+		Open("SelectCandy2Button");
 		Assert.True(Shown(tIS.selectLevelPanel, "SelectLevelPanelContent"));
-		Steps.Run("SelectLevel1Button");
-		Steps.Run("wait:1");
+		Open("SelectLevel1Button");
 		Assert.True(Shown(tIS.selectDifficultyPanel, "SelectDifficultyPanelContent"));
-		Steps.Run("DifficultyHeroicButton");
+		Press("DifficultyHeroicButton");
 
 		// Story and controls are skipped: the start fade runs and the menu music fades with it.
 		Assert.False(tIS.storyPanel.activeSelf || tIS.controlsPanel.activeSelf || tIS.selectDifficultyPanel.activeSelf);
@@ -144,16 +165,15 @@ public class MenuTests : IDisposable
 		{
 			for (int tOutfit = 1; tOutfit <= 3; tOutfit++)
 			{
-				Steps.Run("StartGameButton");
-				Steps.Run("wait:1");
-				Steps.Run("SelectCandy" + tCandy + "Outfit" + tOutfit + "Button");
+				Open("StartGameButton");
+				Press("SelectCandy" + tCandy + "Outfit" + tOutfit + "Button");
 				Assert.Equal("Candy" + tCandy + "Skin" + tOutfit, tPreviews[tCandy - 1].spriteName);
-				Steps.Run("SelectCandy" + tCandy + "Button");
+				Press("SelectCandy" + tCandy + "Button");
 				Assert.Equal(tModels[tCandy - 1], GameData.playerModel);
 				Assert.Equal(tOutfit, GameData.playerTexture);
 				Assert.Same(tIS.selectLevelPanel, tIS.currentPanel);
-				Steps.Run("wait:1");
-				Steps.Run("ToStartButton");
+				Steps.Run("wait:0.6");
+				Press("ToStartButton");
 				Assert.Same(tIS.menuPanel, tIS.currentPanel);
 				Assert.False(tIS.selectLevelPanel.activeSelf);
 			}
@@ -172,21 +192,21 @@ public class MenuTests : IDisposable
 		string[] tDifficulties = { "Easy", "Average", "Difficult", "Heroic", "Average" };
 		for (int tLevel = 1; tLevel <= 5; tLevel++)
 		{
-			Steps.Run("StartGameButton");
-			Steps.Run("SelectCandy1Button");
-			Steps.Run("SelectLevel" + tLevel + "Button");
+			Open("StartGameButton");
+			Open("SelectCandy1Button");
+			Open("SelectLevel" + tLevel + "Button");
 			Assert.Equal(tLevel, Data.level);
 			Assert.Same(tIS.selectDifficultyPanel, tIS.currentPanel);
-			Steps.Run(tButtons[tLevel - 1]);
+			Open(tButtons[tLevel - 1]);
 			Assert.Equal(tDifficulties[tLevel - 1], GameData.difficulty);
 			Assert.Same(tIS.controlsPanel, tIS.currentPanel);
-			Steps.Run("ToStartButton");
+			Press("ToStartButton");
 			Assert.Same(tIS.menuPanel, tIS.currentPanel);
 		}
 
-		Steps.Run("StartGameButton");
-		Steps.Run("SelectCandy1Button");
-		Steps.Run("SelectLevel6Button");
+		Open("StartGameButton");
+		Open("SelectCandy1Button");
+		Press("SelectLevel6Button");
 		Assert.Equal("Easy", GameData.difficulty);
 		Assert.False(tIS.selectDifficultyPanel.activeSelf || tIS.controlsPanel.activeSelf || tIS.optionsPanel.activeSelf);
 		Steps.Run("wait:3");
@@ -202,18 +222,16 @@ public class MenuTests : IDisposable
 		InterfaceScript tIS = StartToMenu();
 		foreach (string tReturn in new[] { "BackButton", "ToStartButton" })
 		{
-			Steps.Run("CreditsButton");
-			Steps.Run("wait:1");
+			Open("CreditsButton");
 			Assert.Same(tIS.creditsPanel, tIS.currentPanel);
 			Assert.True(Shown(tIS.creditsPanel, "CreditsPanelContent"));
 			Assert.False(tIS.menuPanel.activeSelf || tIS.brandingPanel.activeSelf);
 
-			Steps.Run(tReturn);
+			Press(tReturn);
 			Assert.False(tIS.creditsPanel.activeSelf);
 			Assert.False(tIS.creditsPanel.transform.Find("CreditsPanelContent").gameObject.activeSelf);
 			Assert.True(tIS.menuPanel.activeSelf && tIS.brandingPanel.activeSelf);
 			Assert.True(tIS.menuPanel.GetComponent<MenuPanel>().menuButtons.activeInHierarchy);
-			Steps.Run("wait:1");
 		}
 		NoErrors();
 	}
@@ -222,24 +240,24 @@ public class MenuTests : IDisposable
 	public void OptionsChangeWhatTheyNameAndTheSavedOnesComeBackOnTheNextStart()
 	{
 		InterfaceScript tIS = StartToMenu();
-		Steps.Run("InvertMouseToggleButton");
+		Press("InvertMouseToggleButton");
 		Assert.True(GameData.invertMouse);
 		Assert.Equal("BtnCheck", tIS.invertMouseToggleButtonSprite.spriteName);
-		Steps.Run("KillCamToggleButton");
+		Press("KillCamToggleButton");
 		Assert.True(GameData.skipKillCam);
 		Assert.Equal("BtnCheck", tIS.killCamToggleButtonSprite.spriteName);
-		Steps.Run("MusicToggleButton");
+		Press("MusicToggleButton");
 		Assert.False(Data.music);
 		Assert.True(Scripts.audioManager.GetSound("Menu").mute);
-		Steps.Run("SFXToggleButton");
+		Press("SFXToggleButton");
 		Assert.False(Data.sfx);
-		Steps.Run("QualityToggleButton");
+		Press("QualityToggleButton");
 		Assert.False(Data.highDetails);
 		Assert.Equal(Options.LOWDETAILSFARCLIP, Camera.main.farClipPlane);
 		Assert.True(Scripts.audioManager.GetSound("shellBeep1").mute);   // the quality click's beep, with SFX off
-		Steps.Run("FullScreenButton");
+		Press("FullScreenButton");
 		Assert.True(Screen.fullScreen);
-		Steps.Run("FullScreenButton");
+		Press("FullScreenButton");
 		Assert.False(Screen.fullScreen);
 
 		Start();
@@ -249,6 +267,8 @@ public class MenuTests : IDisposable
 		Assert.True(Scripts.audioManager.GetSound("Logo").mute);
 		Assert.Equal(Options.LOWDETAILSFARCLIP, Camera.main.farClipPlane);
 		Assert.Equal("BtnCheck", Scripts.interfaceScript.invertMouseToggleButtonSprite.spriteName);
+		Steps.Run("wait:5");   // the intro's first sound effect
+		Assert.True(Scripts.audioManager.GetSound("LogoMassacre").mute);
 		NoErrors();
 	}
 
@@ -256,15 +276,14 @@ public class MenuTests : IDisposable
 	public void HowToPlayFromTheMenuClosesBackToTheMenu()
 	{
 		InterfaceScript tIS = StartToMenu();
-		Steps.Run("HowToPlayButton");
-		Steps.Run("wait:1");
+		Open("HowToPlayButton");
 		Assert.Same(tIS.controlsPanel, tIS.currentPanel);
 		Assert.True(Shown(tIS.controlsPanel, "ControlsPanelContent"));
 		Assert.True(Shown(tIS.controlsButtons, "ControlsCloseButton"));
 		Assert.False(Shown(tIS.controlsButtons, "ControlsNextButton"));
 		Assert.False(tIS.menuPanel.activeSelf || tIS.brandingPanel.activeSelf);
 
-		Steps.Run("ControlsCloseButton");
+		Press("ControlsCloseButton");
 		Assert.False(tIS.controlsPanel.activeSelf);
 		Assert.True(tIS.menuPanel.activeSelf && tIS.brandingPanel.activeSelf);
 		NoErrors();
@@ -275,20 +294,19 @@ public class MenuTests : IDisposable
 	{
 		InterfaceScript tIS = StartToMenu(Path.Combine(AppContext.BaseDirectory, "example-bundles"));
 		tIS.skipControls = false;
-		Steps.Run("StartGameButton");
-		Steps.Run("SelectCandy3Button");
-		Steps.Run("SelectLevel1Button");
-		Steps.Run("DifficultyAverageButton");
-		Steps.Run("wait:1");
+		Open("StartGameButton");
+		Open("SelectCandy3Button");
+		Open("SelectLevel1Button");
+		Open("DifficultyAverageButton");
 		Assert.Same(tIS.controlsPanel, tIS.currentPanel);
 		Assert.True(Shown(tIS.controlsPanel, "ControlsPanelContent"));
 		Assert.True(Shown(tIS.controlsButtons, "ControlsNextButton"));
 		Assert.False(Shown(tIS.controlsButtons, "ControlsCloseButton"));
-		Steps.Run("HowToPlayButton");   // already on the controls: nothing changes
+		Press("HowToPlayButton");   // already on the controls: nothing changes
 		Assert.True(Shown(tIS.controlsButtons, "ControlsNextButton"));
 		Assert.Equal("Menu", Data.scene);
 
-		Steps.Run("ControlsNextButton");
+		Press("ControlsNextButton");
 		Assert.False(tIS.controlsPanel.activeSelf || tIS.optionsPanel.activeSelf);
 		Steps.Run("wait:3");
 		Assert.Equal("Level", Data.scene);
@@ -308,19 +326,19 @@ public class MenuTests : IDisposable
 				{ ""name"": ""Spawner_Candy"", ""position"": [0, 1, 0] },
 				{ ""name"": ""Level1Checkpoint1"", ""position"": [0, 0, 0] },
 				{ ""name"": ""Level1Checkpoint2"", ""position"": [0, 0, 60] } ] } } }");
-		InterfaceScript tIS = StartToMenu(pBundles);
-		Steps.Run("StartGameButton");
-		Steps.Run("SelectCandy1Button");
-		Steps.Run("SelectLevel1Button");
-		Steps.Run("DifficultyAverageButton");
+		StartToMenu(pBundles);
+		Open("StartGameButton");
+		Open("SelectCandy1Button");
+		Open("SelectLevel1Button");
+		Press("DifficultyAverageButton");
 		Steps.Run("wait:8");
-		tIS = Scripts.interfaceScript;
+		InterfaceScript tIS = Scripts.interfaceScript;
 		Assert.True(tIS.gameOverPanel.activeSelf);
 		Assert.Equal(2500, GameData.player.score);
 		Assert.Equal("2500", tIS.gameOverPanel.transform.Find("GameOverScoreValue").GetComponent<UILabel>().text);
 
 		int tBefore = LanriVikHighScores.Submitted.Count;
-		Steps.Run("SubmitScoreButton");
+		Press("SubmitScoreButton");
 		Assert.Equal(tBefore + 1, LanriVikHighScores.Submitted.Count);
 		Assert.Equal(2500, LanriVikHighScores.Submitted[tBefore].score);
 		Assert.Equal(5517, LanriVikHighScores.Submitted[tBefore].gameId);
@@ -340,14 +358,5 @@ public class MenuTests : IDisposable
 		Assert.Same(tIS.menuPanel, tIS.currentPanel);
 		Assert.Equal("Menu", Data.scene);
 		NoErrors();
-	}
-
-	private static string ShownPanels(InterfaceScript aIS)
-	{
-		string tShown = "";
-		foreach (Transform tPanel in aIS.interfaceAnchor.transform)
-			if (tPanel.gameObject.activeSelf)
-				tShown += tPanel.name + " ";
-		return tShown;
 	}
 }
