@@ -22,7 +22,6 @@ public class AudioManager : MonoBehaviour
 	}
 	
 	private List<Sound> pSounds = new List<Sound>();
-	private bool pSFXMuted = false;
 	private bool pMusicMuted = false;
 	
 	private void Awake()
@@ -208,10 +207,10 @@ public class AudioManager : MonoBehaviour
 		}
 	}
 	
-	// Also holds for sound effects started later.
+	// The sound effects playing now; those started later follow the SFX option, so the pause mutes the
+	// game's sounds while its own clicks are heard.
 	public void MuteSFX(bool aMute)
 	{
-		pSFXMuted = aMute;
 		foreach(Sound lSound in pSounds)
 		{
 			if(!lSound.music && lSound.source != null)
@@ -234,7 +233,7 @@ public class AudioManager : MonoBehaviour
 		if(aMusic)
 			lSource.mute = pMusicMuted;
 		else
-			lSource.mute = pSFXMuted;
+			lSource.mute = !Data.sfx;
 		lSource.Play();
 		
 		Sound lSound = new Sound();

@@ -303,8 +303,7 @@ public class GiantCherubScript : EnemyScript
 			// avoid a square root.
 			if (vector.sqrMagnitude > 2f && base.rigidbody.velocity.sqrMagnitude < this.pMoveSpeedSqr)
 			{
-				vector.Normalize();
-				base.rigidbody.AddForceAtPosition(vector * this.pMoveSpeed, base.rigidbody.worldCenterOfMass);
+				base.rigidbody.AddForceAtPosition(vector.normalized * this.pMoveSpeed, base.rigidbody.worldCenterOfMass);
 			}
 			// Damps velocity within 5 units of the target, harder within 3 units.
 			if (vector.sqrMagnitude < 25f)

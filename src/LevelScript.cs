@@ -1234,11 +1234,6 @@ public class LevelScript : MonoBehaviour
             pCameraModeSwitch.EnablePlayerCam();
         }
 
-        if (pBossLevelScript != null)
-        {
-            pBossLevelScript.ExitCutScene(aCutSceneName);
-        }
-
         if (Data.level == 5)
         {
             if (pLevel5InFPSBeforeCutScene)
@@ -1246,6 +1241,11 @@ public class LevelScript : MonoBehaviour
                 GameObject gumShip = GenericFunctionsScript.Search(GameObject.Find("Level5").transform, "PlayerGumship_Prefab").gameObject;
                 GumshipCameraScript gumShipCamScript = gumShip.GetComponentInChildren<GumshipCameraScript>();
                 gumShipCamScript.SwitchToFPS();
+            }
+
+            if (pBossLevelScript != null)
+            {
+                pBossLevelScript.ExitCutScene(aCutSceneName);
             }
 
             if (aCutSceneName == "CamOutro1")

@@ -331,10 +331,10 @@ public class PlayerGumshipScript : PlayerBaseScript {
         //Only damage when not dead
         if (health > 0.0f)
         {
+            health -= damage;
+
             //Show some blood
             Scripts.interfaceScript.Blood();
-
-            health -= damage;
 
             // Random.Range with ints excludes the upper bound, so this picks from 1 to 4.
             Scripts.audioManager.PlaySFX("Impacts/ImpactGumShip" + UnityEngine.Random.Range(1, 5));

@@ -1822,7 +1822,7 @@ public class PlayerScript : PlayerBaseScript
 			StartCoroutine("SwitchWeapon");
 			
 			// SwitchWeapon is started as a coroutine by name, but it is a plain method, so this
-			// call and the one on 1654 do not begin the switch here.
+			// call and the one in the CycleUp branch run it at once, before SetWeapon.
 			SetWeapon(pCurrentWeaponID - 1);
 
 		}
@@ -2097,8 +2097,6 @@ public class PlayerScript : PlayerBaseScript
 		
 		Scripts.audioManager.PlaySFX("Player/playerPain" + Random.Range(1, 7));
 		
-		Scripts.interfaceScript.Blood();
-		
 		if(!pMelee && !pBFGSmash)
 			if(!isInFirstPerson)
 				pAnim.Play("Hit" + Random.Range(1, 4) + BFG + Grenade);
@@ -2106,6 +2104,8 @@ public class PlayerScript : PlayerBaseScript
 				pAnimFPS.Play("Hit" + Random.Range(1, 4) + BFG + Grenade);
 		
 		health -= damage;
+		
+		Scripts.interfaceScript.Blood();
 		
 		if(health <= 0)
 			Scripts.levelScript.PlayerDied();

@@ -169,7 +169,7 @@ public class CoreTests : IDisposable
 		audio.MuteSFX(true);
 		Assert.True(jetpack.mute);
 		Assert.False(audio.GetSound("Menu").mute);
-		Assert.True(audio.PlaySFX("Misc/Rollover").mute);   // later sounds too
+		Assert.False(audio.PlaySFX("Misc/Rollover").mute);   // later ones follow the SFX option
 
 		audio.StopSound("PlayerJetPack");
 		Runtime.Step();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationClip): legacy clips whose time advances.
+// Stand-in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationClip): legacy clips whose time advances; while one plays, the bones it keys keep their pose.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -175,7 +175,25 @@ namespace UnityEngine
 					foreach (AnimationState tState in tAnim.pStates.ToArray())
 						if (tState.playing)
 							tState.Advance(dt);
+					if (tAnim.pStates.Exists(s => s.playing))
+						WriteKeyedPose(tAnim.transform);
 				}
+		}
+
+		// A playing clip writes the bones it keys (their curves hold the described pose), so a script's change to
+		// them lasts only until the next sample.
+		private static void WriteKeyedPose(Transform aParent)
+		{
+			foreach (Transform t in aParent.children)
+			{
+				if (t.keyed)
+				{
+					t.localPos = t.keyPos;
+					t.localRot = t.keyRot;
+					t.localScl = t.keyScl;
+				}
+				WriteKeyedPose(t);
+			}
 		}
 
 		private static void StopState(AnimationState state)

@@ -16,6 +16,8 @@
 //   "renderer": true, or { "center": [x, y, z], "size": [x, y, z] } (the mesh's local box, default a unit box at the origin),
 //   "rigidbody": { "mass": 1, "useGravity": true, "isKinematic": false },
 //   "animations": { "<clipName>": <lengthSeconds>, ... }              Animation with these clips; the first is the default clip
+//   "keyed": true,                                                     a bone the clips of the Animation above it key: while one
+//                                                                      plays, the node's described pose is written back each frame
 //   "particles": <durationSeconds>,                                    ParticleSystem
 //   "children": [ <node>, ... ]
 // }
@@ -106,12 +108,17 @@ namespace UnityEngine
 			Transform t = tGO.transform;
 			if (aParent != null)
 				t.parent = aParent;
-			if (aNode.TryGetProperty("position", out e))
-				t.localPosition = Vec(e);
-			if (aNode.TryGetProperty("rotation", out e))
-				t.localRotation = Quaternion.Euler(Vec(e));
-			if (aNode.TryGetProperty("scale", out e))
-				t.localScale = Vec(e);
+			// The described pose is local, as in a prefab: a node without one sits at its parent's origin.
+			t.localPosition = aNode.TryGetProperty("position", out e) ? Vec(e) : Vector3.zero;
+			t.localRotation = aNode.TryGetProperty("rotation", out e) ? Quaternion.Euler(Vec(e)) : Quaternion.identity;
+			t.localScale = aNode.TryGetProperty("scale", out e) ? Vec(e) : Vector3.one;
+			if (aNode.TryGetProperty("keyed", out e) && e.GetBoolean())
+			{
+				t.keyed = true;
+				t.keyPos = t.localPos;
+				t.keyRot = t.localRot;
+				t.keyScl = t.localScl;
+			}
 			if (aNode.TryGetProperty("layer", out e))
 			{
 				int tLayer = e.ValueKind == JsonValueKind.Number ? e.GetInt32() : LayerMask.NameToLayer(e.GetString());

@@ -16,6 +16,10 @@ namespace UnityEngine
 		private static HashSet<string> pLiveButtons = new HashSet<string>();
 		private static HashSet<string> pButtons = new HashSet<string>();
 		private static HashSet<string> pPrevButtons = new HashSet<string>();
+		// Unity's default input settings for the axes the game reads from keys: the negative and the positive keys.
+		private static readonly string[] pKeyAxisNames = { "Horizontal", "Vertical", "Fire1", "Jump" };
+		private static readonly KeyCode[][] pNegativeKeys = { new[] { KeyCode.LeftArrow, KeyCode.A }, new[] { KeyCode.DownArrow, KeyCode.S }, new KeyCode[0], new KeyCode[0] };
+		private static readonly KeyCode[][] pPositiveKeys = { new[] { KeyCode.RightArrow, KeyCode.D }, new[] { KeyCode.UpArrow, KeyCode.W }, new[] { KeyCode.Mouse0 }, new[] { KeyCode.Space } };
 
 		// --- Host side ---
 
@@ -69,6 +73,13 @@ namespace UnityEngine
 			pKeys.UnionWith(pLiveKeys);
 
 			pAxes = new Dictionary<string, float>(pLiveAxes);
+			// The keys of Unity's input settings drive their axes, unless the axis is set itself.
+			for (int i = 0; i < pKeyAxisNames.Length; i++)
+			{
+				float tValue = (Array.Exists(pPositiveKeys[i], pKeys.Contains) ? 1f : 0f) - (Array.Exists(pNegativeKeys[i], pKeys.Contains) ? 1f : 0f);
+				if (tValue != 0f && !pAxes.ContainsKey(pKeyAxisNames[i]))
+					pAxes[pKeyAxisNames[i]] = tValue;
+			}
 
 			HashSet<string> tButtons = pPrevButtons;
 			pPrevButtons = pButtons;

@@ -20,14 +20,18 @@ namespace UnityEngine
 			return Runtime.StartCoroutine(this, routine);
 		}
 
-		// A private or public IEnumerator method of that name without parameters; a void method is not run.
+		// A private or public IEnumerator method of that name without parameters; a plain method of that name is
+		// just called, as Unity does.
 		public Coroutine StartCoroutine(string methodName)
 		{
 			MethodInfo method = Messages.FindCoroutine(GetType(), methodName);
 			if (method == null)
 			{
-				if (Messages.FindPlain(GetType(), methodName) == null)
+				MethodInfo plain = Messages.FindPlain(GetType(), methodName);
+				if (plain == null)
 					Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				else
+					Messages.Invoke(this, plain, null);
 				return null;
 			}
 			IEnumerator routine;

@@ -12,6 +12,10 @@ namespace UnityEngine
 		internal Vector3 localScl = Vector3.one;
 		internal Transform parentT;
 		internal List<Transform> children = new List<Transform>();
+		// A bone its animation's clips key ("keyed" in a bundle's description): a playing clip writes this pose back.
+		internal bool keyed;
+		internal Vector3 keyPos, keyScl;
+		internal Quaternion keyRot;
 
 		internal Transform()
 		{
