@@ -51,7 +51,8 @@ public class BossTests
 		LevelHarness.StartLevel(1);
 		Transform tLevel = GameObject.Find("Level1").transform;
 
-		// Trigger_A's event: the mothership comes in on its approach waypoint; Candy waits at her intro spot.
+		// The player in Trigger_A (set there: walking is the on-foot job's); its event brings the mothership
+		// in on its approach waypoint, and Candy waits at her intro spot.
 		GameData.player.playerScript.SetToPositionAndAngle(new Vector3(0f, 0.1f, 6f), 0f);
 		Steps.Run("wait:1");
 		Transform tMotherShip = GameObject.Find("MotherShipIntro_Prefab(Clone)").transform;
@@ -74,8 +75,8 @@ public class BossTests
 		Assert.True(tFalling.animation.IsPlaying("Falling") && tFalling.rigidbody.velocity.y < -3f);
 		Assert.Same(tLevel.Find("MotherShipIntroExit"), tMotherShip.parent);
 
-		// The end of the drop: the mothership is gone, the four intro leprechauns stand at A1/A2/B1/B2 and
-		// the player has control (the pause key works).
+		// The end of the drop: the mothership is gone, the four intro leprechauns are there (two of
+		// Trigger_A's, two of Trigger_B's) and the player has control (the pause key works).
 		Steps.Run("wait:6");
 		Assert.Null(CutScene());
 		Assert.True(tMotherShip == null);
@@ -178,8 +179,10 @@ public class BossTests
 		LevelHarness.StartLevel(5);
 		Transform tCamera = ShipCamera();
 
-		// Mouse X turns the turret (3 degrees a unit, a frame), Mouse Y lifts it.
+		// The camera looks along the route, 10 degrees down; Mouse X turns the turret (3 degrees a unit, a
+		// frame), Mouse Y lifts it.
 		Vector3 tAim = tCamera.forward;
+		AssertNear(Quaternion.Euler(10f, 0f, 0f) * Vector3.forward, tAim, 0.02f);
 		Steps.Run("axis:Mouse X=1:10");
 		Assert.InRange(Vector3.Angle(Flat(tAim), Flat(tCamera.forward)), 29f, 31f);
 		Assert.True(tCamera.forward.x > 0f);
