@@ -6,11 +6,12 @@ using UnityEngine;
 // the loading scene, and the level is played until it hands control over. Content from tests/content.
 public static class LevelHarness
 {
-	public static void Boot()
+	// A fresh start of the game to the menu, with the save in aSaveFolder (a new folder when none is given).
+	public static void Boot(string aSaveFolder = null)
 	{
 		Runtime.Reset();
 		Data.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = aSaveFolder ?? Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
 		Runtime.BundlesPath = Path.Combine(AppContext.BaseDirectory, "content");
 		Scenes.Register();
 		Runtime.LoadScene("Game");
@@ -20,8 +21,15 @@ public static class LevelHarness
 	public static void StartLevel(int aLevel, string aDifficulty = "Easy")
 	{
 		Boot();
+		Play(aLevel, aDifficulty);
+	}
+
+	// From the menu: the level (on the saved difficulty when none is given) until control is handed over.
+	public static void Play(int aLevel, string aDifficulty = null)
+	{
 		Data.level = aLevel;
-		GameData.difficulty = aDifficulty;
+		if (aDifficulty != null)
+			GameData.difficulty = aDifficulty;
 		Scripts.menuScript.StartGame();
 		for (int i = 0; i < 500 && !(Scripts.levelScript != null && Data.pausingAllowed && !GameData.disableInput); i++)
 			Runtime.Step();

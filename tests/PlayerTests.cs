@@ -21,20 +21,10 @@ public class PlayerTests : IDisposable
 	// from the menu and waits out the landing after the start drop.
 	private PlayerScript StartLevel2(Action aSave = null)
 	{
-		Runtime.Reset();
-		Data.Reset();
-		Application.persistentDataPath = pSaveFolder;
-		Runtime.BundlesPath = Path.Combine(AppContext.BaseDirectory, "content");
-		Scenes.Register();
-		Runtime.LoadScene("Game");
-		Runtime.Step();
+		LevelHarness.Boot(pSaveFolder);
 		if (aSave != null)
 			aSave();
-		Data.level = 2;
-		GameData.difficulty = "Easy";
-		Scripts.menuScript.StartGame();
-		for (int i = 0; i < 500 && !(Scripts.levelScript != null && Data.pausingAllowed && !GameData.disableInput); i++)
-			Runtime.Step();
+		LevelHarness.Play(2, "Easy");
 		Steps.Run("wait:1.5");
 		return (PlayerScript)GameData.player.playerScript;
 	}

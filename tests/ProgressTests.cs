@@ -78,7 +78,8 @@ public class ProgressTests : IDisposable
 		Steps.Run("key:Comma");
 
 		// The next start reads the save: the package is not placed again and the jetpack lifts the player.
-		StartLevelFromSave(2, Application.persistentDataPath);
+		LevelHarness.Boot(Application.persistentDataPath);
+		LevelHarness.Play(2);
 		Assert.True(GameData.jetpack);
 		Assert.Equal(tTotal, GameData.obtainedHiddenPackages.Count);
 		Steps.Run("key:D:39");
@@ -225,21 +226,5 @@ public class ProgressTests : IDisposable
 		Transform tPickUps = Scripts.interfaceScript.interfacePanelScript.pickUps.transform;
 		Transform tNotice = tPickUps.GetChild(tPickUps.childCount - 1);
 		return tNotice.Find("PickUpHeader").GetComponent<UILabel>().text + " | " + tNotice.Find("PickUpDescription").GetComponent<UILabel>().text;
-	}
-
-	// A new start of the game on the same save, then the level as LevelHarness.StartLevel plays it.
-	private static void StartLevelFromSave(int aLevel, string aSaveFolder)
-	{
-		Runtime.Reset();
-		Data.Reset();
-		Application.persistentDataPath = aSaveFolder;
-		Runtime.BundlesPath = Path.Combine(AppContext.BaseDirectory, "content");
-		Scenes.Register();
-		Runtime.LoadScene("Game");
-		Runtime.Step();
-		Data.level = aLevel;
-		Scripts.menuScript.StartGame();
-		for (int i = 0; i < 500 && !(Scripts.levelScript != null && Data.pausingAllowed && !GameData.disableInput); i++)
-			Runtime.Step();
 	}
 }
