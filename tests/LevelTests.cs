@@ -162,6 +162,12 @@ public class LevelTests
 		Assert.Equal(0.15f, tHud.healthBar.fillAmount, 3);
 		Assert.True(tIS.overlayPanel.transform.Find("OverlayLowHealth").gameObject.activeSelf);
 		Assert.NotNull(Scripts.audioManager.GetSound("Heart"));
+
+		// A pause hides it; resuming at low health brings it back.
+		Steps.Run("key:P");
+		Assert.False(tIS.overlayPanel.transform.Find("OverlayLowHealth").gameObject.activeSelf);
+		Steps.Run("ResumeButton");
+		Assert.True(tIS.overlayPanel.transform.Find("OverlayLowHealth").gameObject.activeSelf);
 		NoErrors();
 	}
 

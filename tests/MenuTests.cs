@@ -127,7 +127,8 @@ public class MenuTests : IDisposable
 		Assert.NotNull(GameObject.Find("Fade(Clone)").GetComponent<FadeScript>());
 		Steps.Run("wait:0.5");
 		Assert.Equal("Menu", Data.scene);
-		Assert.InRange(Scripts.audioManager.GetSound("Menu").volume, 0.01f, MusicVolume * 0.95f);
+		// An even fade: a tenth of the way after half a second.
+		Assert.InRange(Scripts.audioManager.GetSound("Menu").volume, MusicVolume * 0.85f, MusicVolume * 0.95f);
 
 		// The fade's end starts the run: the loading scene, then "Game" as the level.
 		bool tLoadingRan = false;
