@@ -260,6 +260,37 @@ public class PlayerTests : IDisposable
 		NoErrors();
 	}
 
+	public class DamageRecorder : MonoBehaviour
+	{
+		public float damage;
+		void Damage(DamageInfo aInfo) { damage = aInfo.damage; }
+	}
+
+	[Fact]
+	public void AnEggsBlastHurtsEachColliderFromTheEggsOwnDamage()
+	{
+		StartLevel2();
+		Vector3 tBlast = new Vector3(0, 50, -200);
+		DamageRecorder[] tHit = new DamageRecorder[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject tWall = new GameObject("Wall" + i);
+			tWall.layer = LayerMask.NameToLayer("Buildings");
+			tWall.transform.position = tBlast + new Vector3(2 + 2 * i, 0, 0);
+			tWall.AddComponent<BoxCollider>();
+			tHit[i] = tWall.AddComponent<DamageRecorder>();
+		}
+		GameObject tEgg = new GameObject("Egg");
+		tEgg.transform.position = tBlast;
+		tEgg.AddComponent<Rigidbody>().useGravity = false;
+		tEgg.AddComponent<GrenadeScript>().Explode(Vector3.up, "Wall0");
+
+		// The damage grows with the distance (0.1 of the egg's damage per unit), from the egg's own damage each time.
+		float tEggDamage = Data.Shared["Weapons"].d["EasterEgg"].d["Damage"].f;
+		Assert.Equal(2 * 0.1f * tEggDamage, tHit[0].damage, 3);
+		Assert.Equal(4 * 0.1f * tEggDamage, tHit[1].damage, 3);
+	}
+
 	[Fact]
 	public void MeleeHitsWhatIsInReach()
 	{
