@@ -418,4 +418,66 @@ public class PlayerTests : IDisposable
 		Assert.False(Overlay("OverlayLowHealth"));
 		NoErrors();
 	}
+
+	[Fact]
+	public void APitchCarriedIntoFirstPersonKeepsItsSign()
+	{
+		PlayerScript tPlayer = StartLevel2();
+		Steps.Run("axis:Mouse Y=-1:10");   // the third-person camera looks down
+		Assert.True(tPlayer.GetActiveCamera().transform.forward.y < -0.1f);
+
+		// The switch frame itself and the frames after it: the first-person camera looks down, steadily.
+		Input.SetKey(KeyCode.LeftShift, true);
+		Runtime.Step();
+		Input.ClearAll();
+		Transform tView = tPlayer.GetActiveCamera().transform;
+		Assert.Equal("FPSCamera", tView.name);
+		float tPitch = tView.forward.y;
+		Assert.True(tPitch < -0.1f);
+		Runtime.Run(5);
+		Assert.Equal(tPitch, tView.forward.y, 3);
+		NoErrors();
+	}
+
+	[Fact]
+	public void TheIdleClipsTimeIsCarriedAcrossAViewSwitch()
+	{
+		PlayerScript tPlayer = StartLevel2();
+		Animation tTPS = tPlayer.transform.Find("TPSPlayer").animation;
+		for (int i = 0; i < 100 && (!tTPS.IsPlaying("Idle") || tTPS["Idle"].time < 0.5f || tTPS["Idle"].time > 0.6f); i++)
+			Runtime.Step();
+		float tTime = tTPS["Idle"].time;
+		Steps.Run("key:LeftShift");
+		Animation tFPS = tPlayer.GetActiveCamera().transform.Find("CandyArms_Prefab").animation;
+		for (int i = 0; i < 100 && (!tFPS.IsPlaying("Idle") || tFPS["Idle"].time < 0.25f || tFPS["Idle"].time > 0.35f); i++)
+			Runtime.Step();
+		float tTimeFPS = tFPS["Idle"].time;
+
+		// Back in each view, its idle goes on from where it was left, not from 0.
+		Steps.Run("key:RightShift");
+		Assert.True(tTPS.IsPlaying("Idle"));
+		Assert.InRange(tTPS["Idle"].time, tTime, tTime + 0.1f);
+		Steps.Run("key:LeftShift");
+		Assert.True(tFPS.IsPlaying("Idle"));
+		Assert.InRange(tFPS["Idle"].time, tTimeFPS, tTimeFPS + 0.1f);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AFirstPersonWeaponSwitchLocksOnlyWhileItsClipPlays()
+	{
+		PlayerScript tPlayer = StartLevel2();
+		Steps.Run("key:LeftShift");
+		Steps.Run("wait:1");
+		Steps.Run("key:1");
+
+		// The switch clip plays at 2.5: once it is over (length / 2.5) the next key is taken.
+		Runtime.RunSeconds(tPlayer.GetActiveCamera().transform.Find("CandyArms_Prefab").animation["SwitchWeapon"].length / 2.5f + 0.05f);
+		Steps.Run("key:3");
+		Steps.Run("wait:1");
+		Assert.Equal("RocketLauncher", GameData.player.currentWeapon);
+		foreach (GameObject tWeapon in GameData.player.TPSWeapons)
+			Assert.Equal(tWeapon.GetComponent<WeaponScript>().pGunName == "RocketLauncher", tWeapon.activeSelf);
+		NoErrors();
+	}
 }
