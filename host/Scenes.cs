@@ -133,7 +133,7 @@ public static class Scenes
 		Part<UILabel>(tHud.message, "MessageLabel");
 		tHud.pickUps = Node(tHud.interfacePanel, "PickUps", false);
 		tHud.pickUpPrefab = tPickUp;
-		Buttons(tHud.interfacePanel, "PauseButton");
+		Buttons(tHud.score, "PauseButton");   // shows and hides with the HUD (InterfaceActive): not in cut-scenes or pop-ups
 
 		// The minimap, with its viewport camera and the prefabs it places.
 		Minimap tMinimap = tIS.minimap = tHud.miniMap = Part<Minimap>(tHud.interfacePanel, "Minimap");

@@ -44,7 +44,8 @@ public static class Steps
 		Runtime.Step();
 	}
 
-	// NGUI's button message: the button object when the scene shows one of that name, else the name.
+	// NGUI's button message: the button object when the scene shows one of that name; a button that the
+	// scene holds but hides takes no click; a name that the scene holds nowhere is sent as the name.
 	public static void Click(string aButton)
 	{
 		GameObject tInterface = GameObject.Find("Interface");
@@ -53,6 +54,8 @@ public static class Steps
 		GameObject tButton = GameObject.Find(aButton);
 		if (tButton != null)
 			tInterface.SendMessage("OnButton", tButton);
+		else if (Runtime.InScene(aButton))
+			Console.WriteLine(aButton + " is not on screen");
 		else
 			tInterface.SendMessage("OnButton", aButton);
 	}

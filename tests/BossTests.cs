@@ -108,6 +108,20 @@ public class BossTests
 	}
 
 	[Fact]
+	public void TheHiddenPauseButtonDoesNothingDuringTheLevel1Intro()
+	{
+		LevelHarness.StartLevel(1);
+		GameData.player.playerScript.SetToPositionAndAngle(new Vector3(0f, 0.1f, 6f), 0f);
+		Steps.Run("wait:1");
+		Assert.Equal("CamIntroMotherShipEnter", CutScene());
+
+		Steps.Run("PauseButton");
+		Assert.False(Data.pause || Scripts.interfaceScript.pausePanel.activeSelf);
+		Assert.Equal("CamIntroMotherShipEnter", CutScene());
+		Assert.True(GameData.InCutScene && GameData.disableInput);
+	}
+
+	[Fact]
 	public void Level4HasTheParkedGumshipWithItsCupcakePilotTheTurningBigWheelAndFudgeThatHurts()
 	{
 		LevelHarness.StartLevel(4);

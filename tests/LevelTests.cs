@@ -240,8 +240,8 @@ public class LevelTests
 		InterfaceScript tIS = Scripts.interfaceScript;
 		AudioSource tGrinder = Scripts.audioManager.GetSound("Grinder");
 		Steps.Run("wait:2.1");
-		// P then Resume, Escape twice, the pause button twice.
-		foreach (string[] tWay in new[] { new[] { "key:P", "ResumeButton" }, new[] { "key:Escape", "key:Escape" }, new[] { "PauseButton", "PauseButton" } })
+		// P then Resume, Escape twice, the pause button then Resume (the paused HUD hides the pause button).
+		foreach (string[] tWay in new[] { new[] { "key:P", "ResumeButton" }, new[] { "key:Escape", "key:Escape" }, new[] { "PauseButton", "ResumeButton" } })
 		{
 			Steps.Run(tWay[0]);
 			Assert.True(Data.pause);

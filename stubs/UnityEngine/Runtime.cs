@@ -108,6 +108,20 @@ namespace UnityEngine
 				build();
 		}
 
+		// Whether the scene holds an object of that name, shown or hidden (not an asset template).
+		public static bool InScene(string name)
+		{
+			foreach (GameObject go in objects)
+			{
+				Transform t = go.pTransform;
+				while (t.parentT != null)
+					t = t.parentT;
+				if (!go.destroyed && go.objectName == name && !t.owner.isTemplate)
+					return true;
+			}
+			return false;
+		}
+
 		// One frame.
 		public static void Step()
 		{
