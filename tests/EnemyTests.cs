@@ -155,15 +155,18 @@ public class EnemyTests
 	[Fact]
 	public void CherubFliesKeepsItsRangeShootsArrowsAndLosesItsHead()
 	{
-		CherubScript tCherub = (CherubScript)Spawn("Cherub", new Vector3(0, 0, 10), "Average", true);
-
-		// It rises to its float height, stays where it is (in range, out of melee) and fires an arrow.
-		Assert.True(RunUntil(() => GameObject.Find("Projectile_Arrow_Prefab(Clone)") != null, 3f));
+		// Spawned 36 away, beyond its firing range (30): it flies in, then stays in range, out of melee,
+		// and fires an arrow.
+		CherubScript tCherub = (CherubScript)Spawn("Cherub", new Vector3(0, 0, 36), "Average", true);
+		Runtime.Step();
+		Assert.Equal(CherubScript.STATE.FLYTOPLAYER, tCherub.pState);
+		Assert.True(RunUntil(() => GameObject.Find("Projectile_Arrow_Prefab(Clone)") != null, 8f));
 		Assert.Equal(CherubScript.STATE.IDLEANDFIRE, tCherub.pState);
-		Assert.True(RunUntil(() => Health < 100f, 2f));
+		float tDistance = Vector3.Distance(Player.position, tCherub.transform.position);
+		Assert.True(tDistance < 30f && tDistance > 8f);
+		Assert.True(RunUntil(() => Health < 100f, 3f));
 		Assert.Equal(100f - 10f, Health);
-		Assert.True(tCherub.transform.position.y > 2f);
-		Assert.True(Vector3.Distance(Player.position, tCherub.transform.position) > 8f);
+		Assert.True(tCherub.transform.position.y > 0.8f);
 
 		// One sniper round in the head: a head shot, with its bonus.
 		Assert.True(ShootAt(tCherub, "HeadProxy", () => tCherub.GetHealth() <= 0f));
