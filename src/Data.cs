@@ -71,16 +71,7 @@ public static class Data
 			if(File.Exists(lPath))
 			{
 				Dictionary<string, DicEntry> lSave = new Dictionary<string, DicEntry>();
-				try
-				{
-					TextLoader.LoadText(File.ReadAllText(lPath), lSave);
-				}
-				catch(Exception lError)
-				{
-					// A broken save falls back to the first-run values.
-					Debug.LogError("Save file " + lPath + " could not be read: " + lError.Message);
-					lSave.Clear();
-				}
+				TextLoader.LoadText(File.ReadAllText(lPath), lSave);
 				
 				// Keys the save lacks (a save from before they existed) keep their first-run value.
 				if(lSave.ContainsKey("Globals") && lSave["Globals"].d != null)

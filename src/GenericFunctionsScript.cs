@@ -134,20 +134,13 @@ public static class GenericFunctionsScript
 	}
 	
 	/// <summary>
-	/// Starts a full-screen fade by name. "Zero" is see-through. A name that ends in a step calls
+	/// Starts a full-screen fade by name (nothing draws its colours here). A name that ends in a step calls
 	/// that step on the interface when the fade is done (see FadeScript). The fade object is a
 	/// clone of the shared "Fade" template, so it is called "Fade(Clone)"; a new fade does not
 	/// remove one that is still running (UnpauseFade does that itself).
 	/// </summary>
 	public static void Fade(string aFadeName)
 	{
-		Color lBlack = new Color(0, 0, 0, 1);
-		Color lWhite = new Color(1, 1, 1, 1);
-		Color lClearBlack = new Color(0, 0, 0, 0);
-		Color lClearWhite = new Color(1, 1, 1, 0);
-		
-		Color lFrom;
-		Color lTo;
 		float lLength = FADELENGTH;
 		FadeScript.Step lStep = FadeScript.Step.NONE;
 		
@@ -155,31 +148,28 @@ public static class GenericFunctionsScript
 		{
 			case "FromBlackToMenu":
 				// The book opening into the main menu: MenuPanel waits 4 seconds "for fade".
-				lFrom = lBlack; lTo = lClearBlack; lLength = MENUFADELENGTH;
+				lLength = MENUFADELENGTH;
 				break;
 			case "FromBlackToZero":
-				lFrom = lBlack; lTo = lClearBlack;
-				break;
 			case "FromWhiteToZeroUnpause":
-				lFrom = lWhite; lTo = lClearWhite;
 				break;
 			case "FromWhiteToZeroInterface":
-				lFrom = lWhite; lTo = lClearWhite; lStep = FadeScript.Step.STARTLEVEL;
+				lStep = FadeScript.Step.STARTLEVEL;
 				break;
 			case "FromZeroToBlackStartGame":
-				lFrom = lClearBlack; lTo = lBlack; lStep = FadeScript.Step.STARTGAME;
+				lStep = FadeScript.Step.STARTGAME;
 				break;
 			case "FromZeroToWhiteRetry":
-				lFrom = lClearWhite; lTo = lWhite; lStep = FadeScript.Step.RETRY;
+				lStep = FadeScript.Step.RETRY;
 				break;
 			case "FromZeroToBlackQuit":
-				lFrom = lClearBlack; lTo = lBlack; lStep = FadeScript.Step.QUIT;
+				lStep = FadeScript.Step.QUIT;
 				break;
 			case "FromZeroToBlackNextLevel":
-				lFrom = lClearBlack; lTo = lBlack; lStep = FadeScript.Step.NEXTLEVEL;
+				lStep = FadeScript.Step.NEXTLEVEL;
 				break;
 			case "FadeToEnd":
-				lFrom = lClearBlack; lTo = lBlack; lStep = FadeScript.Step.ENDCUTSCENE;
+				lStep = FadeScript.Step.ENDCUTSCENE;
 				break;
 			default:
 				Debug.LogWarning("Unknown fade: " + aFadeName);
@@ -188,7 +178,7 @@ public static class GenericFunctionsScript
 		
 		GameObject lFade = Loader.LoadGameObject("Shared", "Fade");
 		FadeScript lFadeScript = lFade.AddComponent<FadeScript>();
-		lFadeScript.Begin(lFrom, lTo, lLength, lStep);
+		lFadeScript.Begin(lLength, lStep);
 	}
 	
 	// Seconds of real time, so fades also finish while the game is paused (timeScale 0).

@@ -11,8 +11,7 @@ public class SkyBoxScript : MonoBehaviour
 
 	void Awake()
 	{
-		if (camera != null)
-			camera.cullingMask = 1 << LayerMask.NameToLayer("Skybox");
+		camera.cullingMask = 1 << LayerMask.NameToLayer("Skybox");
 	}
 
 	public void LinkToCamera(Camera aCamera)
@@ -29,12 +28,8 @@ public class SkyBoxScript : MonoBehaviour
 
 	private void Follow()
 	{
-		if (pLinkedCamera == null)
-			return;
-
 		// Rotation only; the sky camera stays inside the skybox.
 		transform.rotation = pLinkedCamera.transform.rotation;
-		if (camera != null)
-			camera.fov = pLinkedCamera.fov;
+		camera.fov = pLinkedCamera.fov;
 	}
 }

@@ -10,8 +10,6 @@
  *   Key = "5"                      STRING when quoted (\" \\ and \n inside the quotes)
  *   Key = [1, 2.5, Set1:A, "x"]    LIST on one line
  *   Key {                          DICTIONARY up to the matching }
- *   Key [                          LIST over several lines, up to the matching ]: one value, one
- *                                  { ... } dictionary or one [ ... ] list per line
  */
 using System;
 using System.Collections.Generic;
@@ -72,8 +70,8 @@ public static class TextLoader
 			bool lAssigned = lRest.StartsWith("=");
 			if(lAssigned)
 				lRest = lRest.Substring(1).Trim();
-			else if(!lRest.StartsWith("{") && !lRest.StartsWith("["))
-				throw Error(lNumber, "=, { or [ is expected after " + lKey);
+			else if(lRest != "{")
+				throw Error(lNumber, "= or { is expected after " + lKey);
 			
 			aTarget[lKey] = ReadEntry(aLines, ref aLine, lRest, lNumber);
 		}
@@ -82,29 +80,7 @@ public static class TextLoader
 			throw Error(aLines.Length, "a } is missing at the end");
 	}
 	
-	// Value lines up to the closing ] of a list over several lines.
-	private static List<DicEntry> ReadList(string[] aLines, ref int aLine)
-	{
-		List<DicEntry> lList = new List<DicEntry>();
-		while(aLine < aLines.Length)
-		{
-			int lNumber = aLine + 1;
-			string lText = CleanLine(aLines[aLine++]);
-			if(lText.Length == 0)
-				continue;
-			
-			if(lText == "]")
-				return lList;
-			if(lText == "}")
-				throw Error(lNumber, "} inside a list");
-			
-			lList.Add(ReadEntry(aLines, ref aLine, lText, lNumber));
-		}
-		throw Error(aLines.Length, "a ] is missing at the end");
-	}
-	
-	// aText is what follows the key (or a whole list line): a block opener, a one line list or a
-	// single value.
+	// aText is what follows the key: a block opener, a one line list or a single value.
 	private static DicEntry ReadEntry(string[] aLines, ref int aLine, string aText, int aNumber)
 	{
 		if(aText == "{")
@@ -113,10 +89,6 @@ public static class TextLoader
 			ReadDictionary(aLines, ref aLine, lDictionary, true);
 			return new DicEntry(lDictionary);
 		}
-		if(aText == "{}")
-			return new DicEntry(new Dictionary<string, DicEntry>());
-		if(aText == "[")
-			return new DicEntry(ReadList(aLines, ref aLine));
 		
 		if(aText.StartsWith("["))
 		{
@@ -153,7 +125,7 @@ public static class TextLoader
 			lEntry = new DicEntry(false);
 		else if(int.TryParse(aText, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out tInt))
 			lEntry = new DicEntry(tInt);
-		else if(float.TryParse(aText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out tFloat))
+		else if(float.TryParse(aText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out tFloat))
 			lEntry = new DicEntry(tFloat);
 		else
 			return new DicEntry(aText);
@@ -261,7 +233,7 @@ public static class TextLoader
 	
 	private static bool IsKeyChar(char aChar)
 	{
-		return char.IsLetterOrDigit(aChar) || aChar == '_' || aChar == '-' || aChar == '.' || aChar == ':';
+		return char.IsLetterOrDigit(aChar) || aChar == '_';
 	}
 	
 	private static FormatException Error(int aNumber, string aMessage)
@@ -281,62 +253,14 @@ public static class TextLoader
 			if(lEntry.type == DicEntry.EntryType.DICTIONARY)
 			{
 				aText.Append(" {\n");
-				WriteBlock(aText, lEntry, aIndent);
-			}
-			else if(lEntry.type == DicEntry.EntryType.LIST && !IsPlainList(lEntry.l))
-			{
-				aText.Append(" [\n");
-				WriteBlock(aText, lEntry, aIndent);
+				WriteDictionary(aText, lEntry.d, aIndent + 1);
+				aText.Append('\t', aIndent).Append("}\n");
 			}
 			else
 			{
 				aText.Append(" = ").Append(ValueText(lEntry)).Append('\n');
 			}
 		}
-	}
-	
-	// The lines inside a { or [ opened at aIndent, and the closing line.
-	private static void WriteBlock(StringBuilder aText, DicEntry aEntry, int aIndent)
-	{
-		if(aEntry.type == DicEntry.EntryType.DICTIONARY)
-		{
-			if(aEntry.d != null)
-				WriteDictionary(aText, aEntry.d, aIndent + 1);
-			aText.Append('\t', aIndent).Append("}\n");
-			return;
-		}
-		
-		foreach(DicEntry lItem in aEntry.l)
-		{
-			if(lItem.type == DicEntry.EntryType.DICTIONARY)
-			{
-				aText.Append('\t', aIndent + 1).Append("{\n");
-				WriteBlock(aText, lItem, aIndent + 1);
-			}
-			else if(lItem.type == DicEntry.EntryType.LIST && !IsPlainList(lItem.l))
-			{
-				aText.Append('\t', aIndent + 1).Append("[\n");
-				WriteBlock(aText, lItem, aIndent + 1);
-			}
-			else
-			{
-				aText.Append('\t', aIndent + 1).Append(ValueText(lItem)).Append('\n');
-			}
-		}
-		aText.Append('\t', aIndent).Append("]\n");
-	}
-	
-	// A list of scalars only, which fits on one line.
-	private static bool IsPlainList(List<DicEntry> aList)
-	{
-		if(aList == null)
-			return true;
-		foreach(DicEntry lItem in aList)
-		{
-			if(lItem.type == DicEntry.EntryType.LIST || lItem.type == DicEntry.EntryType.DICTIONARY)
-				return false;
-		}
-		return true;
 	}
 	
 	private static string ValueText(DicEntry aEntry)
@@ -347,7 +271,7 @@ public static class TextLoader
 				return aEntry.i.ToString(CultureInfo.InvariantCulture);
 			case DicEntry.EntryType.FLOAT:
 				string tFloat = aEntry.f.ToString("R", CultureInfo.InvariantCulture);
-				if(tFloat.IndexOfAny(new char[] { '.', 'E', 'e' }) < 0)
+				if(tFloat.IndexOf('.') < 0)
 					tFloat += ".0";
 				return tFloat;
 			case DicEntry.EntryType.BOOL:

@@ -13,9 +13,6 @@ public class TextureScrollScript : MonoBehaviour
 
 	void Update()
 	{
-		if (renderer == null)
-			return;
-
 		// Kept between 0 and 1; the texture repeats, so only the fraction shows.
 		pOffsetX += ScrollVector.x * Time.deltaTime;
 		pOffsetY += ScrollVector.y * Time.deltaTime;

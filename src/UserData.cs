@@ -32,17 +32,6 @@ public static class UserData
 		lSave["Globals"] = new DicEntry(Data.GetGlobals());
 		lSave["Options"] = new DicEntry(lOptions);
 		
-		string lPath = SavePath;
-		try
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(lPath));
-			// Written next to the save and then moved over it, so a failed write leaves the old save.
-			File.WriteAllText(lPath + ".tmp", TextLoader.SaveText(lSave));
-			File.Move(lPath + ".tmp", lPath, true);
-		}
-		catch(System.Exception lError)
-		{
-			Debug.LogError("Could not save to " + lPath + ": " + lError.Message);
-		}
+		File.WriteAllText(SavePath, TextLoader.SaveText(lSave));
 	}
 }

@@ -48,20 +48,12 @@ public class CoreTests : IDisposable
 	}
 
 	[Fact]
-	public void ABrokenSaveFallsBackToTheFirstRunValuesAndAPartOneKeepsThem()
+	public void ASaveFromBeforeAKeyExistedKeepsThatKeysFirstRunValue()
 	{
 		Runtime.Reset();
 		Data.Reset();
 		UseFreshSaveFolder();
-		File.WriteAllText(UserData.SavePath, "Globals {\n\tObtainedWeapons = [Sniper\n");
-		GameData.Init();
-		GameData.CopyFromGlobalsToGameData();
-		Assert.Equal(new[] { "SubMachineGun", "Shotgun", "RocketLauncher" }, GameData.player.obtainedWeapons);
-		Assert.Contains(Runtime.Log, l => l.Contains("could not be read"));
-
-		// A save from before a key existed keeps that key's first-run value.
 		File.WriteAllText(UserData.SavePath, "Globals {\n\tDifficulty = \"Heroic\"\n}\nOptions {\n\tSFX = false\n}\n");
-		Data.Reset();
 		GameData.Init();
 		GameData.CopyFromGlobalsToGameData();
 		Assert.Equal("Heroic", GameData.difficulty);

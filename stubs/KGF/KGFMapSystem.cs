@@ -1,5 +1,5 @@
 // Stand-in for KGF, the Kolmich Game Framework (KGFMapSystem): the minimap module, as plain state; nothing is drawn.
-// It keeps its settings (target, viewport camera, map size) and whether the photo was taken and the minimap is on.
+// It keeps its settings (target, viewport camera, map size).
 using UnityEngine;
 
 public class KGFMapSystem : KGFModule
@@ -40,9 +40,6 @@ public class KGFMapSystem : KGFModule
 
 	public KGFDataMinimap itsDataModuleMinimap = new KGFDataMinimap();
 
-	private bool pMinimapEnabled;
-	private int pPhotoCount;
-
 	// Takes the map's picture of the level from above. The picture lives on a child called "photo" (made here when the
 	// prefab has none), on the map system's own layer.
 	public void TakePhotoOfScene()
@@ -56,23 +53,11 @@ public class KGFMapSystem : KGFModule
 			tPhoto.parent = transform;
 			tPhoto.localPosition = Vector3.zero;
 		}
-		pPhotoCount++;
 	}
 
+	// Nothing is drawn, so there is nothing to switch.
 	public void SetMinimapEnabled(bool theEnable)
 	{
-		pMinimapEnabled = theEnable;
-	}
-
-	// For the host and tests: the state the game set.
-	internal bool MinimapEnabled
-	{
-		get { return pMinimapEnabled; }
-	}
-
-	internal int PhotoCount
-	{
-		get { return pPhotoCount; }
 	}
 
 	// A copy made by Instantiate gets its own settings, so writing the clone's settings leaves the prefab's alone.

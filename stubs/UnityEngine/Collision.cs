@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Vector3 relativeVelocity { get; private set; }
 		public ContactPoint[] contacts { get; private set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct ContactPoint

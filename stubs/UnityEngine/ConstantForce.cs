@@ -4,6 +4,5 @@ namespace UnityEngine
 	public class ConstantForce : Behaviour
 	{
 		public Vector3 force { get; set; }
-		public Vector3 relativeForce { get; set; }   // in the object's own axes
 	}
 }

@@ -95,11 +95,6 @@ namespace UnityEngine
 			return (T)Runtime.AddComponent(this, typeof(T));
 		}
 
-		public Component AddComponent(Type componentType)
-		{
-			return Runtime.AddComponent(this, componentType);
-		}
-
 		public T GetComponent<T>() where T : Component
 		{
 			return (T)GetComponent(typeof(T));

@@ -13,7 +13,6 @@ namespace UnityEngine
 		private static HashSet<KeyCode> pPrevKeys = new HashSet<KeyCode>();
 		private static Dictionary<string, float> pLiveAxes = new Dictionary<string, float>();
 		private static Dictionary<string, float> pAxes = new Dictionary<string, float>();
-		private static HashSet<string> pLiveButtons = new HashSet<string>();
 		private static HashSet<string> pButtons = new HashSet<string>();
 		private static HashSet<string> pPrevButtons = new HashSet<string>();
 		// Unity's default input settings for the axes the game reads from keys: the negative and the positive keys.
@@ -40,15 +39,6 @@ namespace UnityEngine
 				pLiveAxes[axisName] = value;
 		}
 
-		// A virtual button ("Jump", "Zoom"...); held also reads as axis value 1 when the axis is not set.
-		public static void SetButton(string buttonName, bool down)
-		{
-			if (down)
-				pLiveButtons.Add(buttonName);
-			else
-				pLiveButtons.Remove(buttonName);
-		}
-
 		// 0 left, 1 right, 2 middle (the same as KeyCode.Mouse0..Mouse2).
 		public static void SetMouseButton(int button, bool down)
 		{
@@ -60,7 +50,6 @@ namespace UnityEngine
 		{
 			pLiveKeys.Clear();
 			pLiveAxes.Clear();
-			pLiveButtons.Clear();
 		}
 
 		// Start of a frame: the live state becomes this frame's state.
@@ -85,7 +74,6 @@ namespace UnityEngine
 			pPrevButtons = pButtons;
 			pButtons = tButtons;
 			pButtons.Clear();
-			pButtons.UnionWith(pLiveButtons);
 			foreach (KeyValuePair<string, float> axis in pAxes)
 				pButtons.Add(axis.Key);
 		}
@@ -106,16 +94,13 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return pKeys.Contains(key) && !pPrevKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !pKeys.Contains(key) && pPrevKeys.Contains(key); }
 
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
 		public static float GetAxis(string axisName)
 		{
 			float value;
-			if (pAxes.TryGetValue(axisName, out value))
-				return value;
-			return pButtons.Contains(axisName) ? 1f : 0f;
+			return pAxes.TryGetValue(axisName, out value) ? value : 0f;
 		}
 
 		public static float GetAxisRaw(string axisName)
@@ -123,7 +108,6 @@ namespace UnityEngine
 			return GetAxis(axisName);
 		}
 
-		public static bool GetButton(string buttonName) { return pButtons.Contains(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return pButtons.Contains(buttonName) && !pPrevButtons.Contains(buttonName); }
 		public static bool GetButtonUp(string buttonName) { return !pButtons.Contains(buttonName) && pPrevButtons.Contains(buttonName); }
 
@@ -131,67 +115,20 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-		// Unity's key names: "a".."z", "0".."9", "[0]".."[9]" (keypad), "space", "escape", "left shift", "f1"...
+		// The Unity key names the game uses: "1".."6" (the number row), "c", "o" and "v".
 		private static KeyCode KeyFromName(string name)
 		{
-			string n = (name ?? "").ToLowerInvariant();
-			if (n.Length == 1)
+			switch ((name ?? "").ToLowerInvariant())
 			{
-				char c = n[0];
-				if (c >= 'a' && c <= 'z')
-					return KeyCode.A + (c - 'a');
-				if (c >= '0' && c <= '9')
-					return KeyCode.Alpha0 + (c - '0');
-				switch (c)
-				{
-					case ' ': return KeyCode.Space;
-					case ',': return KeyCode.Comma;
-					case '-': return KeyCode.Minus;
-					case '.': return KeyCode.Period;
-					case '/': return KeyCode.Slash;
-					case ';': return KeyCode.Semicolon;
-					case '=': return KeyCode.Equals;
-					case '[': return KeyCode.LeftBracket;
-					case '\\': return KeyCode.Backslash;
-					case ']': return KeyCode.RightBracket;
-					case '`': return KeyCode.BackQuote;
-				}
-			}
-			if (n.Length == 3 && n[0] == '[' && n[2] == ']' && n[1] >= '0' && n[1] <= '9')
-				return KeyCode.Keypad0 + (n[1] - '0');
-			if (n.Length >= 2 && n[0] == 'f')
-			{
-				int f;
-				if (int.TryParse(n.Substring(1), out f) && f >= 1 && f <= 12)
-					return KeyCode.F1 + (f - 1);
-			}
-			switch (n)
-			{
-				case "space": return KeyCode.Space;
-				case "escape": return KeyCode.Escape;
-				case "return": return KeyCode.Return;
-				case "enter": return KeyCode.KeypadEnter;
-				case "tab": return KeyCode.Tab;
-				case "backspace": return KeyCode.Backspace;
-				case "delete": return KeyCode.Delete;
-				case "insert": return KeyCode.Insert;
-				case "home": return KeyCode.Home;
-				case "end": return KeyCode.End;
-				case "page up": return KeyCode.PageUp;
-				case "page down": return KeyCode.PageDown;
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "left shift": return KeyCode.LeftShift;
-				case "right shift": return KeyCode.RightShift;
-				case "left ctrl": return KeyCode.LeftControl;
-				case "right ctrl": return KeyCode.RightControl;
-				case "left alt": return KeyCode.LeftAlt;
-				case "right alt": return KeyCode.RightAlt;
-				case "mouse 0": return KeyCode.Mouse0;
-				case "mouse 1": return KeyCode.Mouse1;
-				case "mouse 2": return KeyCode.Mouse2;
+				case "1": return KeyCode.Alpha1;
+				case "2": return KeyCode.Alpha2;
+				case "3": return KeyCode.Alpha3;
+				case "4": return KeyCode.Alpha4;
+				case "5": return KeyCode.Alpha5;
+				case "6": return KeyCode.Alpha6;
+				case "c": return KeyCode.C;
+				case "o": return KeyCode.O;
+				case "v": return KeyCode.V;
 			}
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}

@@ -33,11 +33,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetInstanceID()
-		{
-			return instanceId;
-		}
-
 		// A copy with its own identity (Instantiate does the rest).
 		internal Object ShallowCopy()
 		{
@@ -97,11 +92,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t)
 		{
 			Runtime.ScheduleDestroy(obj, t);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			Runtime.DestroyNow(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

@@ -19,11 +19,6 @@ namespace UnityEngine
 		// Stored normalized, as in Unity.
 		public Vector3 direction { get { return pDirection; } set { pDirection = value.normalized; } }
 
-		public Vector3 GetPoint(float distance)
-		{
-			return pOrigin + pDirection * distance;
-		}
-
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", pOrigin, pDirection);

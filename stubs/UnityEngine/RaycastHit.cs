@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 
 		// There are no meshes to read UVs from: every hit is at the middle of its texture and of its lightmap,
 		// which the game reads as plain ground, not in shadow.

@@ -118,9 +118,7 @@ namespace UnityEngine
 			pOffsets = new Dictionary<string, Vector2>(source.pOffsets);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
 		public void SetColor(string propertyName, Color color) { pColors[propertyName] = color; }
 		public void SetTexture(string propertyName, Texture texture) { pTextures[propertyName] = texture; }
@@ -154,29 +152,16 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		private Dictionary<long, Color> pPixels = new Dictionary<long, Color>();
-
 		public Texture2D(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
 		}
 
-		// Pixels never set are white.
+		// No pixels are kept: every pixel is white.
 		public Color GetPixel(int x, int y)
 		{
-			Color c;
-			return pPixels.TryGetValue(Key(x, y), out c) ? c : Color.white;
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			pPixels[Key(x, y)] = color;
-		}
-
-		private static long Key(int x, int y)
-		{
-			return ((long)x << 32) | (uint)y;
+			return Color.white;
 		}
 	}
 }

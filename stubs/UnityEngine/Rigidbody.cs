@@ -79,7 +79,7 @@ namespace UnityEngine
 
 			ConstantForce tConstant = GetComponent<ConstantForce>();
 			if (tConstant != null && tConstant.enabled)
-				tForce += tConstant.force + transform.TransformDirection(tConstant.relativeForce);
+				tForce += tConstant.force;
 			if (useGravity)
 				tAcc += Physics.gravity;
 

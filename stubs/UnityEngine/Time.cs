@@ -19,12 +19,7 @@ namespace UnityEngine
 			set { pTimeScale = value < 0f ? 0f : value; }
 		}
 
-		// Scaled time at the start of this frame.
-		public static float time { get { return (float)Runtime.scaledTime; } }
-
 		// Unscaled: frames run so far times Runtime.FrameTime.
 		public static float realtimeSinceStartup { get { return (float)Runtime.realTime; } }
-
-		public static int frameCount { get { return Runtime.frameCount; } }
 	}
 }

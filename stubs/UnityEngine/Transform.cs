@@ -61,17 +61,6 @@ namespace UnityEngine
 			Runtime.SyncTree(owner);
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (t.parentT != null)
-					t = t.parentT;
-				return t;
-			}
-		}
-
 		public int childCount { get { return children.Count; } }
 
 		public int GetChildCount()
@@ -226,35 +215,16 @@ namespace UnityEngine
 
 		// --- Motion ---
 
-		// In the object's own axes.
-		public void Translate(Vector3 translation)
-		{
-			position = position + rotation * translation;
-		}
-
 		// Euler angles in degrees about the object's own axes.
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
 			localRot = Normalized(localRot * Quaternion.Euler(xAngle, yAngle, zAngle));
 		}
 
-		public void Rotate(Vector3 eulerAngles)
-		{
-			Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z);
-		}
-
 		// Unity 4's obsolete form: about a world axis through the object's own position, angle in radians.
 		public void RotateAround(Vector3 axis, float angle)
 		{
 			rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation;
-		}
-
-		// About a world axis through point, angle in degrees.
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion turn = Quaternion.AngleAxis(angle, axis);
-			position = point + turn * (position - point);
-			rotation = turn * rotation;
 		}
 
 		public void LookAt(Transform target)

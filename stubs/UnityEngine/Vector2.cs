@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
 
-		public float sqrMagnitude { get { return x * x + y * y; } }
 		public float magnitude { get { return MathF.Sqrt(x * x + y * y); } }
 
 		// Vectors shorter than 1e-5 normalize to zero, as in Unity.
