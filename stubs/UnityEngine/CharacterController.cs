@@ -22,9 +22,6 @@ namespace UnityEngine
 		public float height { get; set; } = 2f;
 		public float slopeLimit { get; set; } = 45f;     // kept only: the ground here is boxes
 		public float stepOffset { get; set; } = 0.3f;
-		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 
 		// The capsule taken as a box radius x height x radius; it does not turn with the object.
 		internal override Box WorldBox()
@@ -78,9 +75,6 @@ namespace UnityEngine
 
 			if (tMoved + tLift != Vector3.zero)
 				transform.position += tMoved + tLift;
-			velocity = Time.deltaTime > 0f ? tMoved / Time.deltaTime : Vector3.zero;
-			collisionFlags = tFlags;
-			isGrounded = (tFlags & CollisionFlags.Below) != 0;
 			return tFlags;
 		}
 

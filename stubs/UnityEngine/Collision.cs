@@ -3,17 +3,15 @@ namespace UnityEngine
 {
 	public class Collision
 	{
-		internal Collision(Collider aCollider, Rigidbody aRigidbody, Vector3 aRelativeVelocity, ContactPoint[] aContacts)
+		internal Collision(Collider aCollider, Rigidbody aRigidbody, ContactPoint[] aContacts)
 		{
 			collider = aCollider;
 			rigidbody = aRigidbody;
-			relativeVelocity = aRelativeVelocity;
 			contacts = aContacts;
 		}
 
 		public Collider collider { get; private set; }
 		public Rigidbody rigidbody { get; private set; }
-		public Vector3 relativeVelocity { get; private set; }
 		public ContactPoint[] contacts { get; private set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}

@@ -225,17 +225,7 @@ namespace UnityEngine
 			float tSide = (aSelfBox.lo[tAxis] + aSelfBox.hi[tAxis]) - (aOtherBox.lo[tAxis] + aOtherBox.hi[tAxis]);
 			Set(ref tNormal, tAxis, tSide >= 0f ? 1f : -1f);
 			Rigidbody tOtherBody = aOther.Body();
-			Vector3 tRelative = VelocityOf(aSelf) - VelocityOf(aOther);
-			return new Collision(aOther, tOtherBody, tRelative, new ContactPoint[] { new ContactPoint(tPoint, tNormal) });
-		}
-
-		private static Vector3 VelocityOf(Collider aCollider)
-		{
-			Rigidbody tBody = aCollider.Body();
-			if (tBody != null)
-				return tBody.velocity;
-			CharacterController tController = aCollider as CharacterController;
-			return tController != null ? tController.velocity : Vector3.zero;
+			return new Collision(aOther, tOtherBody, new ContactPoint[] { new ContactPoint(tPoint, tNormal) });
 		}
 
 		// --- Movement against boxes (rigidbodies and character controllers) ---

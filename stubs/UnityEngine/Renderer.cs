@@ -101,9 +101,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		private Dictionary<string, Color> pColors = new Dictionary<string, Color>();
 		private Dictionary<string, Texture> pTextures = new Dictionary<string, Texture>();
-		private Dictionary<string, Vector2> pOffsets = new Dictionary<string, Vector2>();
 
 		internal Material(string name)
 		{
@@ -113,34 +111,21 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			name = source.name + " (Instance)";
-			pColors = new Dictionary<string, Color>(source.pColors);
 			pTextures = new Dictionary<string, Texture>(source.pTextures);
-			pOffsets = new Dictionary<string, Vector2>(source.pOffsets);
 		}
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-		public void SetColor(string propertyName, Color color) { pColors[propertyName] = color; }
+		// Nothing draws here: colours and offsets are not kept.
+		public void SetColor(string propertyName, Color color) { }
 		public void SetTexture(string propertyName, Texture texture) { pTextures[propertyName] = texture; }
-		public void SetTextureOffset(string propertyName, Vector2 offset) { pOffsets[propertyName] = offset; }
+		public void SetTextureOffset(string propertyName, Vector2 offset) { }
 
-		// Unset colours are white, unset textures null, unset offsets zero.
-		public Color GetColor(string propertyName)
-		{
-			Color c;
-			return pColors.TryGetValue(propertyName, out c) ? c : Color.white;
-		}
-
+		// Unset textures are null.
 		public Texture GetTexture(string propertyName)
 		{
 			Texture t;
 			return pTextures.TryGetValue(propertyName, out t) ? t : null;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 v;
-			return pOffsets.TryGetValue(propertyName, out v) ? v : new Vector2(0f, 0f);
 		}
 	}
 

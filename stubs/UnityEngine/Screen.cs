@@ -6,13 +6,11 @@ namespace UnityEngine
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
 		public static bool lockCursor { get; set; }
-		public static bool showCursor { get; set; } = true;
 		public static bool fullScreen { get; set; }
 
 		internal static void ResetSettings()
 		{
 			lockCursor = false;
-			showCursor = true;
 			fullScreen = false;
 		}
 	}
