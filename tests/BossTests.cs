@@ -42,21 +42,17 @@ public class BossTests
 		Assert.False(GameData.InCutScene || GameData.disableInput || GameData.playerInvulnerable);
 		Steps.Run("key:P");
 		Assert.True(Data.pause);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
 	public void Level1IntroBringsTheMotherShipWhichHoversDropsLeprechaunsAndLeavesThenTheFourIntroLeprechaunsCome()
 	{
-		LevelHarness.StartLevel(1);
+		// The player in Trigger_A; its event brings the mothership in on its approach waypoint, and Candy
+		// waits at her intro spot.
+		ToLevel1Intro();
 		Transform tLevel = GameObject.Find("Level1").transform;
-
-		// The player in Trigger_A (set there: walking is the on-foot job's); its event brings the mothership
-		// in on its approach waypoint, and Candy waits at her intro spot.
-		GameData.player.playerScript.SetToPositionAndAngle(new Vector3(0f, 0.1f, 6f), 0f);
-		Steps.Run("wait:1");
 		Transform tMotherShip = GameObject.Find("MotherShipIntro_Prefab(Clone)").transform;
-		Assert.Equal("CamIntroMotherShipEnter", CutScene());
 		Assert.Same(tLevel.Find("MotherShipIntroApproach"), tMotherShip.parent);
 		AssertNear(tLevel.Find("Spawner_CandyIntro").position, GameData.player.playerScript.transform.position, 1f);
 
@@ -86,16 +82,13 @@ public class BossTests
 		Assert.False(GameData.InCutScene || GameData.disableInput);
 		Steps.Run("key:P");
 		Assert.True(Data.pause);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
 	public void SpaceSkipsTheLevel1IntroStraightToTheLeprechaunsAndControl()
 	{
-		LevelHarness.StartLevel(1);
-		GameData.player.playerScript.SetToPositionAndAngle(new Vector3(0f, 0.1f, 6f), 0f);
-		Steps.Run("wait:1");
-		Assert.Equal("CamIntroMotherShipEnter", CutScene());
+		ToLevel1Intro();
 
 		Steps.Run("key:Space");
 		Assert.Null(CutScene());
@@ -104,16 +97,13 @@ public class BossTests
 		Assert.False(GameData.InCutScene || GameData.disableInput || GameData.playerInvulnerable);
 		Steps.Run("key:P");
 		Assert.True(Data.pause);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
 	public void TheHiddenPauseButtonDoesNothingDuringTheLevel1Intro()
 	{
-		LevelHarness.StartLevel(1);
-		GameData.player.playerScript.SetToPositionAndAngle(new Vector3(0f, 0.1f, 6f), 0f);
-		Steps.Run("wait:1");
-		Assert.Equal("CamIntroMotherShipEnter", CutScene());
+		ToLevel1Intro();
 
 		Steps.Run("PauseButton");
 		Assert.False(Data.pause || Scripts.interfaceScript.pausePanel.activeSelf);
@@ -184,7 +174,7 @@ public class BossTests
 		Assert.Equal(0, GameObject.Find("Enemies").transform.childCount);
 		Assert.NotNull(Scripts.levelScript.GetBossScript());
 		Assert.False(GameData.player.playerScript.IsDead());
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -240,7 +230,7 @@ public class BossTests
 		Assert.Equal(tShots + 8, tFlashes.Count);
 		Input.SetMouseButton(1, false);
 		Runtime.Step();
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -303,7 +293,7 @@ public class BossTests
 		Assert.True(tIS.gameOverPanel.activeSelf);
 		Assert.True(tIS.gameOverButtons.transform.Find("RetryButton").gameObject.activeSelf);
 		Assert.False(tIS.gameOverButtons.transform.Find("MainMenuButton").gameObject.activeSelf);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -351,7 +341,7 @@ public class BossTests
 		Assert.Equal(BossScript.State.PHASE2, tBoss.state);
 		Assert.Equal(2000f * 0.75f, GameData.bossHealth);
 		Assert.Equal(GumshipCameraScript.pStateMachine.STATE_FIRSTPERSON, ShipCamera().GetComponent<GumshipCameraScript>().pState);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -410,7 +400,7 @@ public class BossTests
 		RunUntil(() => tBoss.state == BossScript.State.PHASE3, 20f);
 		Assert.Equal(2500f * 0.75f, GameData.bossHealth);
 		Assert.Null(tBoss.transform.Find("BodyProxy"));
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -456,7 +446,7 @@ public class BossTests
 		RunUntil(() => GameObject.Find("MotherShipHeadGibs_Prefab(Clone)") != null, 3f);
 		RunUntil(() => GameObject.Find("Fade(Clone)") != null, 6f);
 		Assert.Equal("CamBossPhase3Death", CutScene());
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -500,7 +490,7 @@ public class BossTests
 		Assert.Equal("Menu", Data.scene);
 		Assert.Null(Scripts.levelScript);
 		Assert.Same(Scripts.interfaceScript.menuPanel, Scripts.interfaceScript.currentPanel);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 
 	// ---------------------------------------------------------------- helpers
@@ -566,6 +556,15 @@ public class BossTests
 	}
 
 	// The name of the cut-scene running, or null.
+	// Level 1 with the player set in Trigger_A (walking there is the on-foot job's): the intro has begun.
+	private static void ToLevel1Intro()
+	{
+		LevelHarness.StartLevel(1);
+		GameData.player.playerScript.SetToPositionAndAngle(new Vector3(0f, 0.1f, 6f), 0f);
+		Steps.Run("wait:1");
+		Assert.Equal("CamIntroMotherShipEnter", CutScene());
+	}
+
 	private static string CutScene()
 	{
 		GameObject tCutScene = GameObject.Find("CutSceneObject");

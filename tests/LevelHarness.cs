@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 // Starts a level as the game does: the host's scenes boot to the menu, the menu's StartGame goes through
 // the loading scene, and the level is played until it hands control over. Content from tests/content.
@@ -33,5 +34,11 @@ public static class LevelHarness
 		Scripts.menuScript.StartGame();
 		for (int i = 0; i < 500 && !(Scripts.levelScript != null && Data.pausingAllowed && !GameData.disableInput); i++)
 			Runtime.Step();
+	}
+
+	// The game logged no error.
+	public static void NoErrors()
+	{
+		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
 	}
 }

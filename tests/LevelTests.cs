@@ -55,11 +55,6 @@ public class LevelTests
 			Runtime.Step();
 	}
 
-	private static void NoErrors()
-	{
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
-	}
-
 	[Theory]
 	[InlineData(1)]
 	[InlineData(2)]
@@ -114,7 +109,7 @@ public class LevelTests
 		}
 		Steps.Run("key:P");
 		Assert.True(Data.pause);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -168,7 +163,7 @@ public class LevelTests
 		Assert.False(tIS.overlayPanel.transform.Find("OverlayLowHealth").gameObject.activeSelf);
 		Steps.Run("ResumeButton");
 		Assert.True(tIS.overlayPanel.transform.Find("OverlayLowHealth").gameObject.activeSelf);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -189,7 +184,7 @@ public class LevelTests
 		GameData.player.playerScript.SendMessage("Damage", 85f);
 		Runtime.Step();
 		Assert.True(tIS.overlayPanel.transform.Find("OverlayLowHealth").gameObject.activeSelf);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -229,7 +224,7 @@ public class LevelTests
 		Assert.Null(Icon("Level2Checkpoint1", "MapIconCheckpoint"));
 		Assert.NotNull(Icon("Level2Checkpoint2", "MapIconCheckpoint"));
 		Assert.NotNull(Icon("Player_Prefab", "MapIconPlayer"));
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -263,7 +258,7 @@ public class LevelTests
 			Steps.Run("key:W:20");
 			Assert.True(Player.position.z > tZ + 1f);
 		}
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -294,7 +289,7 @@ public class LevelTests
 		float tZ = Player.position.z;
 		Steps.Run("key:W:10");
 		Assert.True(Player.position.z > tZ + 0.5f);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -333,7 +328,7 @@ public class LevelTests
 		Steps.Run("key:W:25");
 		Assert.False(Data.pausingAllowed);
 		Assert.NotNull(GameObject.Find("Fade(Clone)"));   // the level-complete fade
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -373,7 +368,7 @@ public class LevelTests
 		Assert.Equal(80f, Player.position.z, 1);   // Level2Checkpoint3Respawn
 		Assert.Null(GameObject.Find("Trigger_C"));   // passed: not run again
 		Assert.NotNull(GameObject.Find("Trigger_D"));
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -439,7 +434,7 @@ public class LevelTests
 		Steps.Run("wait:1.1");
 		Assert.Equal("Menu", Data.scene);
 		Assert.Same(Scripts.interfaceScript.menuPanel, Scripts.interfaceScript.currentPanel);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -469,6 +464,6 @@ public class LevelTests
 		Assert.NotNull(GameObject.Find("Level3"));
 		Assert.Equal(4321, GameData.player.score);
 		Assert.InRange(Player.position.z, -0.1f, 0.1f);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 }

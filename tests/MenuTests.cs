@@ -70,11 +70,6 @@ public class MenuTests : IDisposable
 		return tShown;
 	}
 
-	private static void NoErrors()
-	{
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
-	}
-
 	[Fact]
 	public void TitleIntroPlaysLogoMusicSwipeLogoPiecesOneSecondApartThenTheMenu()
 	{
@@ -106,7 +101,7 @@ public class MenuTests : IDisposable
 		AudioSource tMusic = Scripts.audioManager.GetSound("Menu");
 		Assert.True(tMusic.loop);
 		Assert.Equal(MusicVolume, tMusic.volume);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -153,7 +148,7 @@ public class MenuTests : IDisposable
 		foreach (Transform tPart in tCandy)
 			tModel |= tPart.name == "CandyAgent";
 		Assert.True(tModel);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -179,7 +174,7 @@ public class MenuTests : IDisposable
 				Assert.False(tIS.selectLevelPanel.activeSelf);
 			}
 		}
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	// With the pre-game controls screen on (as a scene's inspector may set it), each level and difficulty choice stops
@@ -214,7 +209,7 @@ public class MenuTests : IDisposable
 		Assert.Equal("Level", Data.scene);
 		Assert.Equal(6, Data.level);
 		Assert.NotNull(Scripts.levelScript);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -234,7 +229,7 @@ public class MenuTests : IDisposable
 			Assert.True(tIS.menuPanel.activeSelf && tIS.brandingPanel.activeSelf);
 			Assert.True(tIS.menuPanel.GetComponent<MenuPanel>().menuButtons.activeInHierarchy);
 		}
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -270,7 +265,7 @@ public class MenuTests : IDisposable
 		Assert.Equal("BtnCheck", Scripts.interfaceScript.invertMouseToggleButtonSprite.spriteName);
 		Steps.Run("wait:5");   // the intro's first sound effect
 		Assert.True(Scripts.audioManager.GetSound("LogoMassacre").mute);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -287,7 +282,7 @@ public class MenuTests : IDisposable
 		Press("ControlsCloseButton");
 		Assert.False(tIS.controlsPanel.activeSelf);
 		Assert.True(tIS.menuPanel.activeSelf && tIS.brandingPanel.activeSelf);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -313,7 +308,7 @@ public class MenuTests : IDisposable
 		Assert.Equal("Level", Data.scene);
 		Assert.Equal("Average", GameData.difficulty);
 		Assert.NotNull(Scripts.levelScript);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	// Level 1 with no ground: the player falls past the first checkpoint at the start (its score) and out of the level.
@@ -344,7 +339,7 @@ public class MenuTests : IDisposable
 		Assert.Equal(2500, LanriVikHighScores.Submitted[tBefore].score);
 		Assert.Equal(5517, LanriVikHighScores.Submitted[tBefore].gameId);
 		Assert.True(tIS.gameOverPanel.activeSelf);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -358,6 +353,6 @@ public class MenuTests : IDisposable
 		Assert.Equal(tShown, ShownPanels(tIS));
 		Assert.Same(tIS.menuPanel, tIS.currentPanel);
 		Assert.Equal("Menu", Data.scene);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 }

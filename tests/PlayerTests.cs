@@ -49,11 +49,6 @@ public class PlayerTests : IDisposable
 		return Scripts.interfaceScript.overlayPanel.transform.Find(aName).gameObject.activeSelf;
 	}
 
-	private static void NoErrors()
-	{
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
-	}
-
 	[Fact]
 	public void KeysRunAndStrafeThePlayerSpaceJumpsAndAFallOutOfTheLevelKills()
 	{
@@ -86,7 +81,7 @@ public class PlayerTests : IDisposable
 		Assert.True(tPlayer.transform.position.y < -50f);
 		Assert.True(tPlayer.IsDead());
 		Assert.False(Data.pausingAllowed);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -118,7 +113,7 @@ public class PlayerTests : IDisposable
 		Assert.False(GameData.jetpackBurnout);
 		Assert.True(GameData.jetpackFuel > 0.1f);
 		Assert.True(tPlayer.pController.grounded);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -148,7 +143,7 @@ public class PlayerTests : IDisposable
 		foreach (GameObject tWeapon in GameData.player.TPSWeapons)
 			Assert.Equal("PlayerBip R Hand", tWeapon.transform.parent.name);
 		Assert.Contains("LastViewMode = \"TPS\"", File.ReadAllText(UserData.SavePath));
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -205,7 +200,7 @@ public class PlayerTests : IDisposable
 		Assert.Equal(45f, tTarget.GetHealth());
 		Steps.Run("wait:1");
 		Assert.True(tTarget.GetHealth() <= 0f);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -239,7 +234,7 @@ public class PlayerTests : IDisposable
 			foreach (GameObject tWeapon in GameData.player.TPSWeapons)
 				Assert.Equal(tWeapon.GetComponent<WeaponScript>().pGunName == tSwitches[i, 1], tWeapon.activeSelf);
 		}
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -257,7 +252,7 @@ public class PlayerTests : IDisposable
 		Steps.Run("wait:2");
 		Assert.True(tNear.GetHealth() < 45f);
 		Assert.Equal(45f, tFar.GetHealth());
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	public class DamageRecorder : MonoBehaviour
@@ -304,7 +299,7 @@ public class PlayerTests : IDisposable
 		Steps.Run("axis:Melee=1");
 		Assert.Equal(10f, tInReach.GetHealth());   // 45 - 35
 		Assert.Equal(45f, tOutOfReach.GetHealth());
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -359,7 +354,7 @@ public class PlayerTests : IDisposable
 		Runtime.Run(2);
 		Assert.False(Overlay("OverlayScope"));
 		Assert.True(Scripts.interfaceScript.interfacePanelScript.crosshair.activeSelf);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -389,7 +384,7 @@ public class PlayerTests : IDisposable
 			Assert.False(GameData.killCamMode);
 			Assert.Equal(1f, Time.timeScale);
 		}
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -416,7 +411,7 @@ public class PlayerTests : IDisposable
 		Assert.True(Scripts.interfaceScript.gameOverPanel.activeSelf);
 		Assert.False(Scripts.interfaceScript.interfacePanel.activeSelf);
 		Assert.False(Overlay("OverlayLowHealth"));
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -436,7 +431,7 @@ public class PlayerTests : IDisposable
 		Assert.True(tPitch < -0.1f);
 		Runtime.Run(5);
 		Assert.Equal(tPitch, tView.forward.y, 3);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -460,7 +455,7 @@ public class PlayerTests : IDisposable
 		Steps.Run("key:LeftShift");
 		Assert.True(tFPS.IsPlaying("Idle"));
 		Assert.InRange(tFPS["Idle"].time, tTimeFPS, tTimeFPS + 0.1f);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 
 	[Fact]
@@ -478,6 +473,6 @@ public class PlayerTests : IDisposable
 		Assert.Equal("RocketLauncher", GameData.player.currentWeapon);
 		foreach (GameObject tWeapon in GameData.player.TPSWeapons)
 			Assert.Equal(tWeapon.GetComponent<WeaponScript>().pGunName == "RocketLauncher", tWeapon.activeSelf);
-		NoErrors();
+		LevelHarness.NoErrors();
 	}
 }

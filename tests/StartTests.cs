@@ -71,6 +71,6 @@ public class StartTests
 		Assert.Null(Scripts.levelScript);
 		Assert.False(Data.pause);
 		Assert.Same(Scripts.interfaceScript.menuPanel, Scripts.interfaceScript.currentPanel);
-		Assert.DoesNotContain(Runtime.Log, l => l.StartsWith("Error:", StringComparison.Ordinal));
+		LevelHarness.NoErrors();
 	}
 }
