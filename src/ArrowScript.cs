@@ -79,13 +79,20 @@ public class ArrowScript : MonoBehaviour
 	
 	void Explode()
 	{
-		GameObject explosionPS	= Loader.LoadGameObject("Shared", "Effects/Projectiles/" + pProjectileProps["ImpactEffect"].s + "_Prefab");
-		explosionPS.transform.position	= transform.position;
-		explosionPS.transform.parent	= LevelScript.effectGroup.transform;
+		string impactEffect	= pProjectileProps["ImpactEffect"].s;
+		GameObject explosionPS	= null;
+		
+		if(impactEffect != "None")
+		{
+			explosionPS	= Loader.LoadGameObject("Shared", "Effects/Projectiles/" + impactEffect + "_Prefab");
+			explosionPS.transform.position	= transform.position;
+			explosionPS.transform.parent	= LevelScript.effectGroup.transform;
+			
+			Destroy(explosionPS, explosionPS.GetComponent<ParticleSystem>().duration);
+		}
 		
 		// Destroy is deferred to end of frame, so the lines below can still read
 		// transform.position.
-		Destroy(explosionPS, explosionPS.GetComponent<ParticleSystem>().duration);
 		Destroy(gameObject);		
 		
 		// Play the impact sound if it's valid

@@ -1290,8 +1290,9 @@ public class BossScript : EnemyScript {
         if (!pAnimMesh.animation.IsPlaying("Phase1Hoover")) {
             pAnimMesh.animation.Play("Phase1Hoover");
         }
-        // The guns are turned on 1.5 s after the intro cut scene ends.
+        // The guns are turned on 1.5 s after the intro cut scene ends. The ship spins up first.
         pFlowTimer = 1.5f;
+        pState1 = BossScript.StatePhase1.SPINUP;
         state = BossScript.State.PHASE1START;
     }
     

@@ -102,9 +102,10 @@ public class CameraScript : MonoBehaviour {
 		//Save the initial euler angles
 		Vector3 angles=camTransform.eulerAngles;
 		// Euler y is yaw and Euler x is pitch, so mouse input continues from the camera's current
-		// orientation.
+		// orientation. The pitch is taken into -180..180, so a slight upward tilt (x just below
+		// 360) stays slight.
 		x = angles.y;
-		y = angles.x;
+		y = angles.x > 180 ? angles.x - 360 : angles.x;
 		
 		camera.fov = Data.Shared["Camera"].d["Default"].d["FoV"].f;
 		

@@ -111,6 +111,7 @@ public class CupCakeGirlScript : EnemyFloatScript {
                                 Scripts.levelScript.EnemyTalk( pEnemyType, pEnemyType+"Approach"+Random.Range(1,5), gameObject );
                             }
                             pAnimMesh.animation.CrossFade( "Run", 0.200f );
+                            pOrientToPlayer = false;
                             pState = STATE.RUNTOPLAYER;
                         } else {
                             SpecificFloatPathBlocked();
@@ -131,6 +132,7 @@ public class CupCakeGirlScript : EnemyFloatScript {
                                     Scripts.levelScript.EnemyTalk( pEnemyType, pEnemyType+"Detection"+Random.Range(1,4), gameObject );
                                 }
                                 pAnimMesh.animation.CrossFade( "Walk", 0.200f );
+                                pOrientToPlayer = false;
                                 pState = STATE.WALKTOPLAYER;
                             } else {
                                 SpecificFloatPathBlocked();
@@ -143,6 +145,7 @@ public class CupCakeGirlScript : EnemyFloatScript {
                             Scripts.levelScript.EnemyTalk( pEnemyType, pEnemyType+"Detection"+Random.Range(1,4), gameObject );
                         }
                         pAnimMesh.animation.CrossFade( "Walk", 0.200f );
+                        pOrientToPlayer = false;
                         pState = STATE.WALKTOPLAYER;
                     } else {
                         SpecificFloatPathBlocked();

@@ -546,6 +546,7 @@ public class EnemyFloatScript : EnemyScript
         if (pOrientToPlayer)
         {
             Vector3 toPos = pPlayerGO.transform.position - transform.position;
+            toPos.y = 0;
             float angle = Vector3.Angle(Vector3.forward, toPos);
             if (toPos.x < 0)
             {

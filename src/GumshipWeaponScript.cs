@@ -126,9 +126,9 @@ public class GumshipWeaponScript : MonoBehaviour
 			}
 		}
 		
-		// The loop sound starts only on the press frame, with a -1 loop count, while the
-		// held-button block below does the actual firing.
-		if (leftMouseDown && (pMachineGunTimer >= pMachineGunFirerate))
+		// The loop sound starts on the first frame that the held button fires, with a -1 loop
+		// count, while the held-button block below does the actual firing.
+		if (leftMouse && !pWasFiringMiniGun && (pMachineGunTimer >= pMachineGunFirerate))
 		{
 			// Handle the ammo
 			if (pMachineGunAmmo > 0 || (pMachineGunAmmo == -1))
@@ -156,9 +156,9 @@ public class GumshipWeaponScript : MonoBehaviour
 					Scripts.audioManager.StopSound("MiniGunStop");
 					pWasFiringMiniGun = true;
 					
-					pMiniGun.transform.rotation =	Quaternion.Euler(pMiniGun.transform.localRotation.x, 
-					                                                pMiniGun.transform.localRotation.y,
-					                                                pMiniGun.transform.localRotation.z + pMiniGunRotation);
+					pMiniGun.transform.localRotation =	Quaternion.Euler(pMiniGun.transform.localEulerAngles.x, 
+					                                                pMiniGun.transform.localEulerAngles.y,
+					                                                pMiniGun.transform.localEulerAngles.z + pMiniGunRotation);
 
 					// Handle the event for overheating
 					pMachineGunHeat += pMachineGunData.d["overheating"].f;

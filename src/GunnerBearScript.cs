@@ -337,7 +337,8 @@ public class GunnerBearScript : EnemyScript
 						//Update actual angles
 						CalculateActualAngles();
 											
-						float lDeltaYawAngle = pActualYawAngle - pCurYawAngle;
+						// Wrapped as in AIMING, so the turret is on target across the -180/180 seam.
+						float lDeltaYawAngle = Mathf.DeltaAngle(pCurYawAngle, pActualYawAngle);
 						float lDeltaPitchAngle = pActualPitchAngle - pCurPitchAngle;
 						
 						// The same 0.5 degree tolerance as AIMING; if the player drifts further,

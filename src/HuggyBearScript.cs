@@ -260,7 +260,7 @@ public class HuggyBearScript : EnemyFloatScript {
 								
 								if( MoveToGameObject( pPlayerGO, pMoveSpeed ) )
 								{	
-									pAnimMesh.animation.CrossFade( "Run", 0.2f );
+									pAnimMesh.animation.CrossFade( "Walk", 0.2f );
 									pOrientToPlayer = false;
 									pState = STATE.WALKTOPLAYER;
 								}

@@ -453,6 +453,7 @@ public class InterfaceScript : MonoBehaviour
             //CONTROLS
             case "ControlsNextButton":
                 GenericFunctionsScript.Fade("FromZeroToBlackStartGame");
+                MusicFadeOut();
                 optionsPanel.SetActive(false);
                 controlsPanel.SetActive(false);
                 

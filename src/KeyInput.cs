@@ -83,6 +83,7 @@ public class KeyInput
 		leftRightKey = 0.0f;
 	    updownKey = 0.0f;
 	    actionKey = 0.0f;
+		shiftKey = 0.0f;
 		actionKeyUp = false;
 		actionKeyDown = false;
 	    shiftKeyUp = false;

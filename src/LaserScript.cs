@@ -57,7 +57,7 @@ public class LaserScript : MonoBehaviour {
 	{
 		if( Data.pause ) return;
 			
-		pRotateZAngle += Time.deltaTime*360;		
+		pRotateZAngle = Time.deltaTime*360;		
 		
 		pTimer += Time.deltaTime;
 		float amplitude = pTimer*pStartUpTimeRecip;
@@ -103,7 +103,7 @@ public class LaserScript : MonoBehaviour {
 			}
 		
 		}
-		// rotates around the laser direction every frame
+		// rotates around the laser direction every frame, 360 degrees a second
 		pTransform.rotation = pTransform.rotation * Quaternion.Euler(0,0,pRotateZAngle);
 		
 		UpdateLaserEffects();

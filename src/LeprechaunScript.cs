@@ -333,6 +333,7 @@ public class LeprechaunScript : EnemyFloatScript {
 							}
 						}
 						else {
+							pCurMoveSpeed = pMoveSpeed;
 							pAnimMesh.animation.CrossFade("Walk", 0.2f);
 							pOrientToPlayer = false;
 							pState = STATE.WALKTOPLAYER;

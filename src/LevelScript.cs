@@ -888,6 +888,8 @@ public class LevelScript : MonoBehaviour
         pKillCamera.transform.LookAt(aBulletGO.transform.position, Vector3.down);
 
         pKillCamToRealTime = false;
+        // A kill cam skipped with space during its kill shot leaves its timer running.
+        pFinishKillCamTimer = -1;
 
         GameData.skyboxScript.LinkToCamera(pKillCamera.camera);
         Options.SetVisuals();

@@ -154,13 +154,13 @@ public class Minimap : MonoBehaviour
     /// Finds the icon child by the name Unity gives an instantiated prefab, which is the prefab
     /// name plus "(Clone)", so these strings must match the prefab names. Only the first child with
     /// that name is destroyed, and nothing happens if there is none. A name that matches no rule
-    /// looks for the opponent icon.
+    /// looks for the health icon, which CreateMapIcon gave it.
     /// </summary>
     public void DestroyMapIcon(GameObject mapIconGameObject)
     {
         string mapIconTargetName = mapIconGameObject.name;
 
-        string mapIconMapTypeName = "MapIconOpponent(Clone)";
+        string mapIconMapTypeName = "MapIconPickUpHealth(Clone)";
 
         if (mapIconTargetName.Contains("Player")) mapIconMapTypeName = "MapIconPlayer(Clone)";
         if (mapIconTargetName.Contains("Enemy")) mapIconMapTypeName = "MapIconOpponent(Clone)";

@@ -72,13 +72,13 @@ public class PlayerData : PlayerBaseData {
 		}
 	
 		public void NewGame() {
-			// These resets write GameData.player, not necessarily this instance. LastTrigger is
-			// left as it is, so triggers already passed stay removed.
+			// These resets write GameData.player, not necessarily this instance.
 			GameData.player.score = 0;
 			GameData.player.obtainedPickUps.Clear();
 			health = 100.0f; 
 			
 			//Since game was restarted, start this level again
+			LastTrigger = string.Empty;
 			nextCheckPoint = 1;
 		}
 		

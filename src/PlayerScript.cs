@@ -325,6 +325,9 @@ public class PlayerScript : PlayerBaseScript
 	
 	private void Die()
 	{
+		// Dead before the Update below, so that Update does not call Die again.
+		pState = State.DEAD;
+		
 		for(int i = 1; i < 8; i++)
 		Scripts.audioManager.StopSound("PlayerTaunt" + i);
 		
@@ -1029,13 +1032,14 @@ public class PlayerScript : PlayerBaseScript
 			pAnimFPS["Fire"].wrapMode = WrapMode.Once;
 			pAnimFPS.Play("Fire");
 		}
-		yield return new WaitForSeconds (pAnimFPS.clip.length);
+		float tFireLength = pAnimFPS[GameData.player.currentWeapon == "Shotgun" ? "FireShotgun" : "Fire"].length;
+		yield return new WaitForSeconds (tFireLength);
 		
 		pBackToIdle = true;
 		
-		// This waits out whatever time is left after the fire clip that exceeds the fire rate,
-		// before shooting counts as finished.
-		float remainingTime = pAnimFPS.clip.length - pCurrentWep.GetComponent<WeaponScript>().pFirerate;
+		// This waits out whatever part of the fire rate is left after the fire clip, before
+		// shooting counts as finished.
+		float remainingTime = pCurrentWep.GetComponent<WeaponScript>().pFirerate - tFireLength;
 		
 		if(remainingTime > 0)
 			yield return new WaitForSeconds (remainingTime);
@@ -1075,9 +1079,9 @@ public class PlayerScript : PlayerBaseScript
 			float remainingTime;
 			
 			if(GameData.player.currentWeapon != "SubMachineGun")
-				remainingTime = pAnim["FireShotGun"].clip.length - 0.7f - pCurrentWep.GetComponent<WeaponScript>().pFirerate;
+				remainingTime = pCurrentWep.GetComponent<WeaponScript>().pFirerate - (pAnim["FireShotGun"].clip.length - 0.7f);
 			else
-				remainingTime = pAnim["Fire"].clip.length - 0.7f - pCurrentWep.GetComponent<WeaponScript>().pFirerate;
+				remainingTime = pCurrentWep.GetComponent<WeaponScript>().pFirerate - (pAnim["Fire"].clip.length - 0.7f);
 			
 			if(remainingTime > 0)
 				yield return new WaitForSeconds (remainingTime);
@@ -1588,11 +1592,11 @@ public class PlayerScript : PlayerBaseScript
 		{
 			tScopeActive = false;
 			GameData.sniperZoomActive = false;
-			GetActiveCamera().fov = Data.Shared["Camera"].d["FPS"].d["FoV"].f;
+			GetActiveCamera().fov = Data.Shared["Camera"].d[isInFirstPerson ? "FPS" : "Default"].d["FoV"].f;
 		}
 		
 		if(!tScopeActive && !Input.GetMouseButton(2))
-			GetActiveCamera().fov = Data.Shared["Camera"].d["FPS"].d["FoV"].f;
+			GetActiveCamera().fov = Data.Shared["Camera"].d[isInFirstPerson ? "FPS" : "Default"].d["FoV"].f;
 		
 		// Any frame with no zoom input drops the scope completely. This covers release events
 		// missed while the scope was in a kill-cam.
@@ -1862,12 +1866,12 @@ public class PlayerScript : PlayerBaseScript
 		//Melee (shift)
 		if(GameData.player.keyInput.shiftKeyDown || Input.GetMouseButtonDown(2) || Input.GetKeyDown(KeyCode.Keypad0))
 			
-			if(!pMelee && !GameData.sniperZoomActive && pController.grounded && !throwingGrenade && !GameData.disableInput)
+			if(!pMelee && !pBFGSmash && !GameData.sniperZoomActive && pController.grounded && !throwingGrenade && !GameData.disableInput)
 			{
 			
 				Scripts.audioManager.PlaySFX("Player/playerGrunt" + Random.Range(1, 3));
-				// Starting melee stops all coroutines, including an ongoing shoot, smash or throw.
-				// Those coroutines' flags then stay as they were.
+				// Starting melee stops all coroutines, including an ongoing shoot, whose flags then
+				// stay as they were. A smash or a throw blocks melee until it ends.
 				StopAllCoroutines();
 				StartCoroutine("MeleeAttack");
 				
@@ -2277,10 +2281,10 @@ public class PlayerScript : PlayerBaseScript
 		Ray tCameraRayCast = GetActiveCamera().ScreenPointToRay (new Vector3 (Screen.width * 0.5f,Screen.height * 0.5f,0.0f));
         RaycastHit tHit;
 		
-		if(Physics.Raycast(tCameraRayCast, out tHit, 1000, pRayCastEnemies))
+		// A collider without a parent (a building or the ground at the root) is no enemy.
+		if(Physics.Raycast(tCameraRayCast, out tHit, 1000, pRayCastEnemies) && tHit.collider.transform.parent != null)
 		{
-			// This assumes the hit collider has a parent. Only head hits return the enemy for the
-			// kill cam.
+			// Only head hits return the enemy for the kill cam.
 			EnemyScript tScript = tHit.collider.transform.parent.gameObject.GetComponent<EnemyScript>();
 			
 			if(tScript != null)
@@ -2439,7 +2443,7 @@ public class PlayerScript : PlayerBaseScript
 	
 	public void LoadAnimations()
 	{
-		AnimationClip[] anims = Resources.LoadAll("Shared/Characters/Candy", typeof(AnimationClip)) as AnimationClip[];
+		Object[] anims = Resources.LoadAll("Shared/Characters/Candy", typeof(AnimationClip));
 		foreach(AnimationClip anim in anims)
 			pAnim.AddClip(anim, anim.name.Contains("@") ? anim.name.Substring(anim.name.LastIndexOf("@")+1) : anim.name);
 	}

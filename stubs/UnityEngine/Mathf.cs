@@ -37,6 +37,17 @@ namespace UnityEngine
 			return Clamp(value, 0f, 1f);
 		}
 
+		// The shortest signed turn from current to target, in degrees (-180..180).
+		public static float DeltaAngle(float current, float target)
+		{
+			float tDelta = (target - current) % 360f;
+			if (tDelta > 180f)
+				tDelta -= 360f;
+			if (tDelta < -180f)
+				tDelta += 360f;
+			return tDelta;
+		}
+
 		public static float Floor(float f)
 		{
 			return MathF.Floor(f);

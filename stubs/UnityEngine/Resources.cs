@@ -37,10 +37,10 @@ namespace UnityEngine
 			return GameObject.CreatePlaceholder(tName);
 		}
 
-		// No art is here: an empty array of the asked type (so "as AnimationClip[]" works).
+		// No art is here: an empty array, an Object[] as in Unity (so "as AnimationClip[]" gives null).
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
-			return Array.CreateInstance(systemTypeInstance, 0) as Object[] ?? new Object[0];
+			return new Object[0];
 		}
 	}
 }
