@@ -198,8 +198,12 @@ public class BossTests
 		// The held left button fires the minigun along the camera's aim until its heat reaches 1 (12.5 shots
 		// a second at 0.04 each, cooling 0.3 a second: about 5 s); the lock-out lasts 3 s.
 		System.Collections.Generic.List<GameObject> tFlashes = GameData.player.WeaponParticleSystems;
+		Transform tMinigun = GameObject.Find("GumShipMinigun").transform;
+		Quaternion tRest = tMinigun.localRotation;
 		Input.SetMouseButton(0, true);
 		Runtime.Run(3);
+		Assert.True(Quaternion.Angle(tRest, tMinigun.localRotation) < 0.5f);   // the gun stays in its mount
+		Assert.NotNull(Scripts.audioManager.GetSound("MiniGun"));
 		Transform tBullet = GameObject.Find("SubMachinegunTrail(Clone)").transform;
 		Vector3 tFrom = tBullet.position;
 		Runtime.Step();
@@ -211,6 +215,7 @@ public class BossTests
 		int tShots = tFlashes.Count;
 		Runtime.RunSeconds(2.8f);
 		Assert.Equal(tShots, tFlashes.Count);
+		Assert.Null(Scripts.audioManager.GetSound("MiniGun"));
 		Runtime.RunSeconds(0.5f);
 		Assert.True(tFlashes.Count > tShots);
 		Input.SetMouseButton(0, false);
@@ -230,6 +235,18 @@ public class BossTests
 		Assert.Equal(tShots + 8, tFlashes.Count);
 		Input.SetMouseButton(1, false);
 		Runtime.Step();
+
+		// The minigun let go after a shot and pressed again at once, before its next shot is due: its loop
+		// sounds when it fires.
+		tShots = tFlashes.Count;
+		Input.SetMouseButton(0, true);
+		RunUntil(() => tFlashes.Count > tShots, 1f);
+		Input.SetMouseButton(0, false);
+		Runtime.Step();
+		Input.SetMouseButton(0, true);
+		Runtime.Run(5);
+		Assert.NotNull(Scripts.audioManager.GetSound("MiniGun"));
+		Input.SetMouseButton(0, false);
 		LevelHarness.NoErrors();
 	}
 
@@ -316,6 +333,16 @@ public class BossTests
 		Assert.Equal(GumshipCameraScript.pStateMachine.STATE_FIRSTPERSON, ShipCamera().GetComponent<GumshipCameraScript>().pState);
 		RunUntil(() => GameObject.Find("MotherShipCreamShot_Prefab(Clone)") != null, 3f);
 		RunUntil(() => GameObject.Find("MotherShipFlameRocket_Prefab(Clone)") != null, 10f);
+
+		// The ship spins up, holds, slows to a stop and opens its bays for 2 s, closes them and spins up again.
+		MotherShipDockingBayScript tBay = tBoss.GetComponentInChildren<MotherShipDockingBayScript>();
+		RunUntil(() => tBay.IsBayOpen(), 15f);
+		float tYaw = tBoss.transform.eulerAngles.y;
+		Runtime.RunSeconds(1.5f);
+		Assert.Equal(tYaw, tBoss.transform.eulerAngles.y);
+		RunUntil(() => tBay.IsBayClosed(), 6f);
+		Runtime.RunSeconds(1f);
+		Assert.NotEqual(tYaw, tBoss.transform.eulerAngles.y);
 
 		// The minigun, lifted 45 degrees, hits the body; while any gun stands, that does nothing.
 		Steps.Run("axis:Mouse Y=1:15");
@@ -415,6 +442,13 @@ public class BossTests
 		RunUntil(() => (tLeftLens = GameObject.Find("MotherShipGrannyGlassesLeft_Prefab(Clone)")) != null
 			&& tLeftLens.GetComponentInChildren<LaserScript>() != null, 5f);
 		Transform tRightLaser = GameObject.Find("MotherShipGrannyGlassesRight_Prefab(Clone)").GetComponentInChildren<LaserScript>().transform;
+		// While they start up the beams turn about themselves at a steady 360 degrees a second.
+		for (int i = 0; i < 3; i++)
+		{
+			Quaternion tRoll = tRightLaser.localRotation;
+			Runtime.Step();
+			Assert.Equal(360f * Runtime.FrameTime, Quaternion.Angle(tRoll, tRightLaser.localRotation), 1);
+		}
 		Runtime.RunSeconds(1.2f);
 		Assert.Equal(30f, tRightLaser.localScale.z);
 		Shoot("LeftGlassProxy", 1000f);

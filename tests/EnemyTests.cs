@@ -162,6 +162,10 @@ public class EnemyTests
 		Assert.Equal(CherubScript.STATE.FLYTOPLAYER, tCherub.pState);
 		Assert.True(RunUntil(() => GameObject.Find("Projectile_Arrow_Prefab(Clone)") != null, 8f));
 		Assert.Equal(CherubScript.STATE.IDLEANDFIRE, tCherub.pState);
+		// Firing, it faces the player, who stands lower than it floats.
+		Vector3 tToPlayer = Player.position - tCherub.transform.position;
+		Assert.True(tToPlayer.y < -0.5f, "height " + tToPlayer.y);
+		Assert.True(Vector3.Angle(new Vector3(tToPlayer.x, 0f, tToPlayer.z), tCherub.transform.forward) < 0.5f);
 		float tDistance = Vector3.Distance(Player.position, tCherub.transform.position);
 		Assert.True(tDistance < 30f && tDistance > 8f);
 		Assert.True(RunUntil(() => Health < 100f, 3f));
@@ -254,6 +258,15 @@ public class EnemyTests
 		Assert.Null(tTurret.collider);
 		Assert.Equal(400, GameData.player.score);
 		Assert.Equal(0, ActiveEnemies);
+	}
+
+	// Just off the line behind its turret, the player's yaw (-179.6) and the turret's (180) lie on either side
+	// of the seam at 180 degrees: it still fires.
+	[Fact]
+	public void GunnerBearFiresAtAPlayerRightBehindItsTurret()
+	{
+		GunnerBearScript tGunner = (GunnerBearScript)Spawn("GunnerBear", new Vector3(0.1f, 0, 15), "Easy");
+		Assert.True(RunUntil(() => tGunner.pState == GunnerBearScript.STATE.RECUPERATE, 10f));
 	}
 
 	[Fact]

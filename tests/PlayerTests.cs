@@ -287,9 +287,9 @@ public class PlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void MeleeHitsWhatIsInReach()
+	public void MeleeHitsWhatIsInReachButNotDuringABFGSmash()
 	{
-		PlayerScript tPlayer = StartLevel2();
+		PlayerScript tPlayer = StartLevel2(() => Own("BFG"));
 		Scripts.levelScript.SpawnNewEnemy("Leprechaun", tPlayer.transform.position + tPlayer.transform.forward * 1.5f + Vector3.up * 0.5f, 180, "A");
 		Scripts.levelScript.SpawnNewEnemy("Leprechaun", tPlayer.transform.position + tPlayer.transform.forward * 4f + Vector3.up * 0.5f, 180, "A");
 		Transform tEnemies = GameObject.Find("Enemies").transform;
@@ -299,6 +299,21 @@ public class PlayerTests : IDisposable
 		Steps.Run("axis:Melee=1");
 		Assert.Equal(10f, tInReach.GetHealth());   // 45 - 35
 		Assert.Equal(45f, tOutOfReach.GetHealth());
+
+		// A melee pressed while the BFG smashes does not cut the smash off: it lands, and then the player
+		// walks and smashes again.
+		Steps.Run("key:5");
+		Steps.Run("wait:1");
+		Steps.Run("mouse:0");
+		Steps.Run("axis:Melee=1");
+		Steps.Run("wait:1.5");
+		Assert.True(tOutOfReach.GetHealth() <= 0f);
+		Vector3 tStart = tPlayer.transform.position;
+		Steps.Run("key:W:25");
+		Assert.True((tPlayer.transform.position - tStart).magnitude > 3f);
+		Steps.Run("wait:1");
+		Steps.Run("mouse:0");
+		Assert.Equal(8, GameData.player.ammoList["BFG"]);
 		LevelHarness.NoErrors();
 	}
 
@@ -335,13 +350,19 @@ public class PlayerTests : IDisposable
 		Assert.False(Overlay("OverlayScope"));
 		Assert.False(PlayerScript.isInFirstPerson);
 
-		// Scoped again, the next one is cut short with Space, which does not jump.
+		// Scoped again, the next one is cut short with Space near the end of its kill shot (back at full speed,
+		// a few frames before it would end), which does not jump.
 		Input.ClearAll();
 		Steps.Run("wait:1.5");
 		Input.SetMouseButton(1, true);
 		Runtime.Run(2);
 		tTarget = SpawnInSight(tPlayer, 30f, 0f, true);
 		Steps.Run("mouse:0");
+		Assert.True(GameData.killCamMode);
+		Transform tKillCam = GameObject.Find("KillCamera_Prefab(Clone)").transform;
+		for (int i = 0; i < 300 && (tKillCam.parent != null || Time.timeScale < 1f); i++)
+			Runtime.Step();
+		Runtime.Run(8);
 		Assert.True(GameData.killCamMode);
 		float tGround = tPlayer.transform.position.y;
 		Input.SetKey(KeyCode.Space, true);
@@ -354,6 +375,20 @@ public class PlayerTests : IDisposable
 		Runtime.Run(2);
 		Assert.False(Overlay("OverlayScope"));
 		Assert.True(Scripts.interfaceScript.interfacePanelScript.crosshair.activeSelf);
+
+		// The kill cam after that one holds its slow motion until its own kill shot.
+		Steps.Run("wait:1.5");
+		Input.SetMouseButton(1, true);
+		Runtime.Run(2);
+		SpawnInSight(tPlayer, 30f, 0f, true);
+		Steps.Run("mouse:0");
+		tKillCam = GameObject.Find("KillCamera_Prefab(Clone)").transform;
+		for (int i = 0; i < 300 && GameData.killCamMode && tKillCam.parent != null; i++)
+		{
+			Assert.Equal(0.2f, Time.timeScale);
+			Runtime.Step();
+		}
+		Assert.True(GameData.killCamMode);
 		LevelHarness.NoErrors();
 	}
 
@@ -365,10 +400,15 @@ public class PlayerTests : IDisposable
 		Steps.Run("wait:1");
 		Input.SetMouseButton(1, true);
 
-		// Close by (under 20 units), at the body, or with kill cams skipped in the options: only the shot.
+		// Close by (under 20 units), at the body, at a wall that stands at the root of the scene, or with kill
+		// cams skipped in the options: only the shot.
 		Action[] tSetUps = {
 			() => SpawnInSight(tPlayer, 12f, 0f, true),
 			() => SpawnInSight(tPlayer, 30f),
+			() => {
+				Transform tView = tPlayer.GetActiveCamera().transform;
+				new GameObject("Wall").AddComponent<BoxCollider>().transform.position = tView.position + tView.forward * 30f;
+			},
 			() => { GameData.skipKillCam = true; SpawnInSight(tPlayer, 30f, 0f, true); },
 		};
 		foreach (Action tSetUp in tSetUps)
@@ -411,6 +451,24 @@ public class PlayerTests : IDisposable
 		Assert.True(Scripts.interfaceScript.gameOverPanel.activeSelf);
 		Assert.False(Scripts.interfaceScript.interfacePanel.activeSelf);
 		Assert.False(Overlay("OverlayLowHealth"));
+		LevelHarness.NoErrors();
+	}
+
+	[Fact]
+	public void AFirstPersonDeathIsSeenFromOutsideAndHappensOnce()
+	{
+		PlayerScript tPlayer = StartLevel2();
+		Steps.Run("key:LeftShift");
+		Steps.Run("wait:1");
+		tPlayer.SendMessage("Damage", 100f);
+		Runtime.Step();
+		Assert.True(tPlayer.IsDead());
+		Assert.False(PlayerScript.isInFirstPerson);
+		int tDecals = 0;
+		foreach (Transform tEffect in LevelScript.effectGroup.transform)
+			if (tEffect.name.StartsWith("BloodDecal", StringComparison.Ordinal))
+				tDecals++;
+		Assert.Equal(1, tDecals);
 		LevelHarness.NoErrors();
 	}
 
