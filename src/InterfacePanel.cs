@@ -89,29 +89,29 @@ public class InterfacePanel : MonoBehaviour
         InterfaceActive(true);
     }
 
-    public void InterfaceActive(bool i) // show or hide the entire interface 
+    public void InterfaceActive(bool active) // show or hide the entire interface 
     {
-        if (Data.debug) Debug.Log("InterfaceActive set to: " + i + " and Jetpack is: " + GameData.jetpack);
+        if (Data.debug) Debug.Log("InterfaceActive set to: " + active + " and Jetpack is: " + GameData.jetpack);
 
-        interfaceActive = i;
+        interfaceActive = active;
 
-        ammo.SetActive(i);
+        ammo.SetActive(active);
         
-        crosshair.SetActive(i);
+        crosshair.SetActive(active);
 
-        health.SetActive(i);
+        health.SetActive(active);
 
-        score.SetActive(i);
+        score.SetActive(active);
 
         // The jetpack gauge changes only when the player has a jetpack and the level is not 5;
         // otherwise it keeps whatever state it already had.
-        if (GameData.jetpack && Data.level != 5) jetpack.SetActive(i);
+        if (GameData.jetpack && Data.level != 5) jetpack.SetActive(active);
 
         // The minimap is only hidden here and never shown, so a later InterfaceActive(true) leaves
         // it off. The kill-streak and message panels are not touched by this method.
-        if (!i && (miniMap.mapSystemObject != null)) miniMap.mapSystemObject.SetActive(i);
+        if (!active && (miniMap.mapSystemObject != null)) miniMap.mapSystemObject.SetActive(active);
 
-        pickUps.SetActive(i);
+        pickUps.SetActive(active);
     }
 
     /// <summary>
@@ -485,8 +485,8 @@ public class InterfacePanel : MonoBehaviour
     /// Uses the same condition as InterfaceActive, so without a jetpack, or on level 5, this does
     /// nothing.
     /// </summary>
-    public void ShowJetPack(bool i)
+    public void ShowJetPack(bool show)
     {
-        if (GameData.jetpack && Data.level != 5) jetpack.SetActive(i);
+        if (GameData.jetpack && Data.level != 5) jetpack.SetActive(show);
     }
 }

@@ -1032,29 +1032,29 @@ public class InterfaceScript : MonoBehaviour
         }
     }
 
-    public void Scope(bool i)
+    public void Scope(bool active)
     {
-        interfacePanelScript.ammo.SetActive(!i);
-        interfacePanelScript.crosshair.SetActive(!i);
-        interfacePanelScript.health.SetActive(!i);
-        interfacePanelScript.score.SetActive(!i);
+        interfacePanelScript.ammo.SetActive(!active);
+        interfacePanelScript.crosshair.SetActive(!active);
+        interfacePanelScript.health.SetActive(!active);
+        interfacePanelScript.score.SetActive(!active);
        
         // The map object may already be destroyed after a level ends, so it is checked before use.
         // Destroyed Unity objects test as false.
         if (interfacePanelScript.miniMap.mapSystemObject)
         {
-            interfacePanelScript.miniMap.mapSystemObject.SetActive(!i);
+            interfacePanelScript.miniMap.mapSystemObject.SetActive(!active);
         }
         
-        interfacePanelScript.pickUps.SetActive(!i);
+        interfacePanelScript.pickUps.SetActive(!active);
         // The scope overlay is the inverse of the normal HUD: showing one hides the other.
-        overlayPanel.transform.Find("OverlayScope").gameObject.SetActive(i);
-        interfacePanelScript.ShowJetPack(!i);
+        overlayPanel.transform.Find("OverlayScope").gameObject.SetActive(active);
+        interfacePanelScript.ShowJetPack(!active);
     }
     
-    public void KillCam(bool i)
+    public void KillCam(bool active)
     {
-        if (i)
+        if (active)
         {
             // The kill cam plays music at the pause volume and goes back to normal volume when it
             // ends.
@@ -1065,15 +1065,15 @@ public class InterfaceScript : MonoBehaviour
             Scripts.audioManager.SetMusicVolume(Data.Shared["Misc"].d["MusicVolume"].f);
         }
         
-        if (i)
+        if (active)
         {
             Scripts.audioManager.PlaySFX("Misc/KillCam");
         }
         
         // The kill cam hides the scope overlay and the jetpack display. Ending it shows them again
         // whether or not scoping was on.
-        overlayPanel.transform.Find("OverlayScope").gameObject.SetActive(!i);
-        interfacePanelScript.ShowJetPack(!i);
+        overlayPanel.transform.Find("OverlayScope").gameObject.SetActive(!active);
+        interfacePanelScript.ShowJetPack(!active);
     }
 
     //Killstreak combo counter.
@@ -1092,9 +1092,9 @@ public class InterfaceScript : MonoBehaviour
         interfacePanelScript.KillStreakEnd();
     }
     
-    public void KillComboBonus(string tKillComboSize, int aScore)
+    public void KillComboBonus(string aKillComboSize, int aScore)
     {
-        interfacePanelScript.PickUp(tKillComboSize, aScore);
+        interfacePanelScript.PickUp(aKillComboSize, aScore);
     }
 
     public void NewWave()
