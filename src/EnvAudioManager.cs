@@ -36,7 +36,7 @@ public class EnvAudioManager : MonoBehaviour {
 		}
 	}
 	
-	public void AddEnvironmentSound (GameObject anEnvironmentSounds) {
-		pEnvironmentSounds.Add(anEnvironmentSounds);
+	public void AddEnvironmentSound (GameObject anEnvironmentSound) {
+		pEnvironmentSounds.Add(anEnvironmentSound);
 	}
 }

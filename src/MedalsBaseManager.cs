@@ -65,11 +65,11 @@ public class MedalsBaseManager
 	{
 		foreach(string lKey in Data.Shared["Medals"].d.Keys)
 		{
-			int tMedal;
-			if(!lKey.StartsWith("Medal") || !int.TryParse(lKey.Substring(5), out tMedal)) continue;
+			int lMedal;
+			if(!lKey.StartsWith("Medal") || !int.TryParse(lKey.Substring(5), out lMedal)) continue;
 			
-			DicEntry lProgression = GetProgressionEntry(tMedal);
-			lProgression.i = Mathf.Max(lProgression.i, GetTarget(tMedal) - 1);
+			DicEntry lProgression = GetProgressionEntry(lMedal);
+			lProgression.i = Mathf.Max(lProgression.i, GetTarget(lMedal) - 1);
 		}
 		CheatNearlyGetAllMedalsSpecific();
 	}

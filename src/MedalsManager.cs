@@ -39,7 +39,7 @@ public class MedalsManager : MedalsBaseManager {
 
 	}
 	
-	protected override bool? UpdateMedalSpecific (int aMedal, int aValue, string aString) {
+	protected override bool? UpdateMedalSpecific (int aMedal, int aValue, string aText) {
 		switch (aMedal) {
 			case (int) Medal.SCORE150INONERUN:
 				// Keeps the best value reported, capped at the medal's Data target; with a target

@@ -126,23 +126,23 @@ public class Minimap : MonoBehaviour
     {
         string mapIconTargetName = mapIconGameObject.name;
 
-        GameObject mapIconMapType = mapIconPickUpHealthPrefab;
+        GameObject mapIconPrefab = mapIconPickUpHealthPrefab;
 
-        if (mapIconTargetName.Contains("Player")) mapIconMapType = mapIconPlayerPrefab;
-        if (mapIconTargetName.Contains("Enemy")) mapIconMapType = mapIconOpponentPrefab;
-        if ((mapIconTargetName.Contains("CupCake")) && (!mapIconTargetName.Contains("Girl"))) mapIconMapType = mapIconCupcakePrefab;
-        if (mapIconTargetName.Contains("HiddenPackage")) mapIconMapType = mapIconHiddenPackagePrefab;
-        if (mapIconTargetName.Contains("Ammo")) mapIconMapType = mapIconPickUpAmmoPrefab;
-        if (mapIconTargetName.Contains("Health")) mapIconMapType = mapIconPickUpHealthPrefab;
-        if (mapIconTargetName.Contains("Grenades")) mapIconMapType = mapIconPickUpWeaponPrefab;
-        if (mapIconTargetName.Contains("BFG")) mapIconMapType = mapIconPickUpWeaponPrefab;
-        if (mapIconTargetName.Contains("SniperRifle")) mapIconMapType = mapIconPickUpWeaponPrefab;
-        if (mapIconTargetName.Contains("Checkpoint")) mapIconMapType = mapIconCheckpointPrefab;
+        if (mapIconTargetName.Contains("Player")) mapIconPrefab = mapIconPlayerPrefab;
+        if (mapIconTargetName.Contains("Enemy")) mapIconPrefab = mapIconOpponentPrefab;
+        if ((mapIconTargetName.Contains("CupCake")) && (!mapIconTargetName.Contains("Girl"))) mapIconPrefab = mapIconCupcakePrefab;
+        if (mapIconTargetName.Contains("HiddenPackage")) mapIconPrefab = mapIconHiddenPackagePrefab;
+        if (mapIconTargetName.Contains("Ammo")) mapIconPrefab = mapIconPickUpAmmoPrefab;
+        if (mapIconTargetName.Contains("Health")) mapIconPrefab = mapIconPickUpHealthPrefab;
+        if (mapIconTargetName.Contains("Grenades")) mapIconPrefab = mapIconPickUpWeaponPrefab;
+        if (mapIconTargetName.Contains("BFG")) mapIconPrefab = mapIconPickUpWeaponPrefab;
+        if (mapIconTargetName.Contains("SniperRifle")) mapIconPrefab = mapIconPickUpWeaponPrefab;
+        if (mapIconTargetName.Contains("Checkpoint")) mapIconPrefab = mapIconCheckpointPrefab;
 
 
         // The icon is parented to the object with an identity local transform, so it sits on the
         // object and moves with it.
-        Transform clone = ((GameObject)Instantiate(mapIconMapType, transform.position, transform.rotation)).GetComponent<Transform>();
+        Transform clone = ((GameObject)Instantiate(mapIconPrefab, transform.position, transform.rotation)).GetComponent<Transform>();
 
         clone.parent = mapIconGameObject.transform;
         clone.localScale = new Vector3(1f, 1f, 1f);
@@ -160,20 +160,20 @@ public class Minimap : MonoBehaviour
     {
         string mapIconTargetName = mapIconGameObject.name;
 
-        string mapIconMapTypeName = "MapIconPickUpHealth(Clone)";
+        string mapIconCloneName = "MapIconPickUpHealth(Clone)";
 
-        if (mapIconTargetName.Contains("Player")) mapIconMapTypeName = "MapIconPlayer(Clone)";
-        if (mapIconTargetName.Contains("Enemy")) mapIconMapTypeName = "MapIconOpponent(Clone)";
-        if ((mapIconTargetName.Contains("CupCake")) && (!mapIconTargetName.Contains("Girl"))) mapIconMapTypeName = "MapIconCupcake(Clone)";
-        if (mapIconTargetName.Contains("HiddenPackage")) mapIconMapTypeName = "MapIconHiddenPackage(Clone)";
-        if (mapIconTargetName.Contains("Ammo")) mapIconMapTypeName = "MapIconPickUpAmmo(Clone)";
-        if (mapIconTargetName.Contains("Health")) mapIconMapTypeName = "MapIconPickUpHealth(Clone)";
-        if (mapIconTargetName.Contains("Grenades")) mapIconMapTypeName = "MapIconPickUpWeapon(Clone)";
-        if (mapIconTargetName.Contains("BFG")) mapIconMapTypeName = "MapIconPickUpWeapon(Clone)";
-        if (mapIconTargetName.Contains("SniperRifle")) mapIconMapTypeName = "MapIconPickUpWeapon(Clone)";
-        if (mapIconTargetName.Contains("Checkpoint")) mapIconMapTypeName = "MapIconCheckpoint(Clone)";
+        if (mapIconTargetName.Contains("Player")) mapIconCloneName = "MapIconPlayer(Clone)";
+        if (mapIconTargetName.Contains("Enemy")) mapIconCloneName = "MapIconOpponent(Clone)";
+        if ((mapIconTargetName.Contains("CupCake")) && (!mapIconTargetName.Contains("Girl"))) mapIconCloneName = "MapIconCupcake(Clone)";
+        if (mapIconTargetName.Contains("HiddenPackage")) mapIconCloneName = "MapIconHiddenPackage(Clone)";
+        if (mapIconTargetName.Contains("Ammo")) mapIconCloneName = "MapIconPickUpAmmo(Clone)";
+        if (mapIconTargetName.Contains("Health")) mapIconCloneName = "MapIconPickUpHealth(Clone)";
+        if (mapIconTargetName.Contains("Grenades")) mapIconCloneName = "MapIconPickUpWeapon(Clone)";
+        if (mapIconTargetName.Contains("BFG")) mapIconCloneName = "MapIconPickUpWeapon(Clone)";
+        if (mapIconTargetName.Contains("SniperRifle")) mapIconCloneName = "MapIconPickUpWeapon(Clone)";
+        if (mapIconTargetName.Contains("Checkpoint")) mapIconCloneName = "MapIconCheckpoint(Clone)";
 
-        Transform mapIcon = mapIconGameObject.transform.Find(mapIconMapTypeName);        
+        Transform mapIcon = mapIconGameObject.transform.Find(mapIconCloneName);        
 
         if (mapIcon != null)
         {

@@ -109,8 +109,8 @@ public static class TextLoader
 	private static DicEntry ReadScalar(string aText, int aNumber)
 	{
 		DicEntry lEntry;
-		int tInt;
-		float tFloat;
+		int lInt;
+		float lFloat;
 		
 		if(aText.StartsWith("\""))
 		{
@@ -123,10 +123,10 @@ public static class TextLoader
 			lEntry = new DicEntry(true);
 		else if(string.Equals(aText, "false", StringComparison.OrdinalIgnoreCase))
 			lEntry = new DicEntry(false);
-		else if(int.TryParse(aText, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out tInt))
-			lEntry = new DicEntry(tInt);
-		else if(float.TryParse(aText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out tFloat))
-			lEntry = new DicEntry(tFloat);
+		else if(int.TryParse(aText, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out lInt))
+			lEntry = new DicEntry(lInt);
+		else if(float.TryParse(aText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out lFloat))
+			lEntry = new DicEntry(lFloat);
 		else
 			return new DicEntry(aText);
 		
@@ -270,25 +270,25 @@ public static class TextLoader
 			case DicEntry.EntryType.INT:
 				return aEntry.i.ToString(CultureInfo.InvariantCulture);
 			case DicEntry.EntryType.FLOAT:
-				string tFloat = aEntry.f.ToString("R", CultureInfo.InvariantCulture);
-				if(tFloat.IndexOf('.') < 0)
-					tFloat += ".0";
-				return tFloat;
+				string lFloat = aEntry.f.ToString("R", CultureInfo.InvariantCulture);
+				if(lFloat.IndexOf('.') < 0)
+					lFloat += ".0";
+				return lFloat;
 			case DicEntry.EntryType.BOOL:
 				return aEntry.b ? "true" : "false";
 			case DicEntry.EntryType.LIST:
-				List<string> tItems = new List<string>();
+				List<string> lItems = new List<string>();
 				if(aEntry.l != null)
 				{
-					foreach(DicEntry tItem in aEntry.l)
+					foreach(DicEntry lItem in aEntry.l)
 					{
-						tItems.Add(ValueText(tItem));
+						lItems.Add(ValueText(lItem));
 					}
 				}
-				return "[" + string.Join(", ", tItems.ToArray()) + "]";
+				return "[" + string.Join(", ", lItems.ToArray()) + "]";
 			default:
-				string tString = aEntry.s == null ? string.Empty : aEntry.s;
-				return "\"" + tString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\"";
+				string lString = aEntry.s == null ? string.Empty : aEntry.s;
+				return "\"" + lString.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\"";
 		}
 	}
 }
