@@ -115,7 +115,7 @@ namespace UnityEngine
 				transform.position += aMoved;
 			Vector3 tTurn = angularVelocity * dt;
 			if (tTurn != Vector3.zero)
-				transform.rotation = Quaternion.AngleAxis(tTurn.magnitude * (180f / (float)Math.PI), tTurn) * transform.rotation;
+				transform.rotation = Quaternion.AngleAxis(tTurn.magnitude * Mathf.Rad2Deg, tTurn) * transform.rotation;
 		}
 	}
 }
