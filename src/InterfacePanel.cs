@@ -385,10 +385,9 @@ public class InterfacePanel : MonoBehaviour
         if ((newPickUpUI) && (pickUps.gameObject.activeSelf)) 
         {
             GameObject newPickUp = (GameObject)Instantiate(pickUpPrefab, transform.position, transform.rotation);
-            Transform newPickUpTransform = newPickUp.GetComponent<Transform>();
             // Parenting the notice under pickUps makes it hide and show together with the
             // container.
-            newPickUpTransform.parent = pickUps.transform;
+            newPickUp.transform.parent = pickUps.transform;
             newPickUp.transform.localScale = new Vector3(0.65f, 0.65f, 0.65f);
 
             // Contains also matches WaveCleared, so both wave notices use the larger 0.85 scale.
