@@ -23,13 +23,13 @@ public class BulletScript : MonoBehaviour{
     /// Must be called before Start. Start reads the lifetime and direction, and a lifetime of 0
     /// destroys the bullet straight away.
     /// </summary>
-    public void Initialization(string aBulletType, Vector3 aDirection, float aSpeed, float damage, float lifetime){
+    public void Initialization(string aBulletType, Vector3 aDirection, float aSpeed, float aDamage, float aLifetime){
         pBulletType = aBulletType;
         pRay.origin = transform.position;
         pRay.direction = aDirection;
         pSpeed = aSpeed;
-        pDamage = damage;
-        pLifetime = lifetime;
+        pDamage = aDamage;
+        pLifetime = aLifetime;
     }
 
     void Start(){
@@ -147,7 +147,7 @@ public class BulletScript : MonoBehaviour{
                     bloodSplat.transform.position = pRayHit.point;
                     // The spray points back along the bullet path, with random tilt and yaw so
                     // repeated hits vary.
-                    bloodSplat.transform.rotation = Quaternion.LookRotation(-transform.up) * Quaternion.Euler((float)Random.Range(-30, 10), (float)Random.Range(-80, 80), 0f);
+                    bloodSplat.transform.rotation = Quaternion.LookRotation(-transform.up) * Quaternion.Euler(Random.Range(-30, 10), Random.Range(-80, 80), 0f);
                     bloodSplat.transform.parent = pRayHit.collider.transform;
 
                     // Parented to the collider so it moves with the enemy, and removed once the
@@ -184,7 +184,7 @@ public class BulletScript : MonoBehaviour{
                     }
                 }
                     // Create random rotation
-                Quaternion randomSpin = Quaternion.Euler(0.0f, (float)(Random.Range(0, 360)),0.0f);   // Random spin X,Y,Z: 0.0f, (float)(Random.Range(0,360)), 0.0f
+                Quaternion randomSpin = Quaternion.Euler(0.0f, Random.Range(0, 360),0.0f);   // Random spin X,Y,Z: 0.0f, Random.Range(0,360), 0.0f
                     // Create rotation based on normal, add the random spin and fix it to be the correct orientation
                 Quaternion impactRotation = Quaternion.LookRotation(pRayHit.normal) * Quaternion.Euler(-90f, 0.0f, 0.0f) * randomSpin;
                 GameObject impact = Loader.LoadGameObject("Shared", "Effects/BulletHoles/BulletHole" + layerType + (tileInShadow ? "InShadow" : string.Empty));

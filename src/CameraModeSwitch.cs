@@ -139,7 +139,6 @@ public class CameraModeSwitch : MonoBehaviour
             }
 
             Vector3 offSet = forwardPos - pFPSCam.transform.position;
-            Vector3 TPSForward = -pFPSCam.transform.forward;
 
             // Update rotation
             GameObject.Find("Player_Prefab").GetComponent<MouseLook2>().enabled = false;
@@ -164,14 +163,14 @@ public class CameraModeSwitch : MonoBehaviour
             pCamScript.SetRotation(finalRotation);
 
             // Look at targeted destination
-            float angle1 = Vector3.Angle(offSet, offsetXYZ);
+            float pitchAngle = Vector3.Angle(offSet, offsetXYZ);
             // Pitch follows the same rule: the angle from the horizontal is made negative when the
             // target is above the camera.
             if (offSet.y > 0)
             {
-                angle1 = -angle1;
+                pitchAngle = -pitchAngle;
             }
-            pCamScript.SetPitch(angle1);
+            pCamScript.SetPitch(pitchAngle);
 
             pFPSCam.SetActive(false);
 

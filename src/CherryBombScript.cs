@@ -12,7 +12,7 @@ public class CherryBombScript : MonoBehaviour
 	private	Transform						pTarget;
 	private Dictionary<string, DicEntry>	pProjectileProps;
 	/// <summary>
-	/// Stored but never read in the shown code.
+	/// Stored but never read.
 	/// </summary>
 	private float						   	pHealth				= 1;
 	private float  						pDamage				= 1;

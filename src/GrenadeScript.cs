@@ -23,7 +23,7 @@ public class GrenadeScript : MonoBehaviour
         }
 	}
 
-    public void Explode(Vector3 aNormal, string tColliderName)
+    public void Explode(Vector3 aNormal, string aColliderName)
     {
         Scripts.levelScript.AddCameraShake(transform.position);
         GameObject lExplosionGFXGO = Loader.LoadGameObject("Shared", "Effects/ExplosionGrenade" + Random.Range(1, 4));
@@ -31,7 +31,7 @@ public class GrenadeScript : MonoBehaviour
         lExplosionGFXGO.transform.rotation = Quaternion.LookRotation(aNormal);
         Destroy(lExplosionGFXGO, 3);
         
-        DamageInfo lDamageInfo = new DamageInfo(tColliderName, Data.Shared["Weapons"].d["EasterEgg"].d["Damage"].f, "Grenade", Vector3.up, transform.position);
+        DamageInfo lDamageInfo = new DamageInfo(aColliderName, Data.Shared["Weapons"].d["EasterEgg"].d["Damage"].f, "Grenade", Vector3.up, transform.position);
         // Every enemy and building collider within 30 units is hit, and the falloff is computed
         // per collider.
         Collider[] lHitColliders = Physics.OverlapSphere(transform.position, 30, 1 << LayerMask.NameToLayer("Enemy") | 1 << LayerMask.NameToLayer("Buildings"));

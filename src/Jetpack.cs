@@ -18,7 +18,6 @@ public class Jetpack : MonoBehaviour
         jetpackBar.fillAmount = GameData.jetpackFuel;
         jetpackWarning.fillAmount = GameData.jetpackFuel;
 
-        jetpackWarning.fillAmount = GameData.jetpackFuel;
         jetpackWarning.enabled = GameData.jetpackInUse;
     }
 }

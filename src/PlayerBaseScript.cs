@@ -43,7 +43,7 @@ public class PlayerBaseScript : MonoBehaviour {
     }
     public virtual void UnlockCharacter() {
     }
-    public virtual void SetToPositionAndAngle( Vector3 a, float b) {
+    public virtual void SetToPositionAndAngle( Vector3 aPosition, float anAngle) {
     }
     public virtual void LevelComplete() {
     }

@@ -21,14 +21,14 @@ public class RocketScript : MonoBehaviour
 	
 	public bool fromPlayer;
 	
-	public void Initialization(Vector3 aDirection, float aSpeed, float damage, float lifetime)
+	public void Initialization(Vector3 aDirection, float aSpeed, float aDamage, float aLifetime)
 	{
 		pRay.origin = transform.position;
 		pRay.direction = aDirection;
 		
 		pSpeed = aSpeed;
-		pDamage = damage;
-		pLifetime = lifetime;
+		pDamage = aDamage;
+		pLifetime = aLifetime;
 		gameObject.layer = LayerMask.NameToLayer("Bullet");
 		Destroy(gameObject, pLifetime);
 		
@@ -53,8 +53,7 @@ public class RocketScript : MonoBehaviour
 			pRay.origin = transform.position;
 		if(Physics.Raycast(pRay, out pRayHit, speed + (pDistanceTravelled < 0.01f?0.7f:0), ~((1<<GameData.playerLayer)|(1<<LayerMask.NameToLayer("Trigger"))|(1<<LayerMask.NameToLayer("InvisibleWall")))))
 		{
-			string order = pRayHit.collider.name;
-			DamageInfo info = new DamageInfo(order, pDamage, "Rocket", pRay.direction, pRayHit.point);
+			DamageInfo info = new DamageInfo(pRayHit.collider.name, pDamage, "Rocket", pRay.direction, pRayHit.point);
 			pRayHit.collider.gameObject.SendMessageUpwards("Damage", info, SendMessageOptions.DontRequireReceiver);
 			
 			// The directly hit collider may also fall inside this sphere and receive damage a
