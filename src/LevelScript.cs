@@ -880,11 +880,11 @@ public class LevelScript : MonoBehaviour
         pKillCamera = Loader.LoadGameObject("Shared", "KillCamera_Prefab");
         pKillCamera.transform.parent = aBulletGO.transform;
 
-        Vector3 v = GenericFunctionsScript.VectorFromList(Data.Shared["KillCam"].d["KillCamSetting1"].d["Offset"].l);
+        Vector3 killCamOffset = GenericFunctionsScript.VectorFromList(Data.Shared["KillCam"].d["KillCamSetting1"].d["Offset"].l);
         // The offset from data is remapped from (x, y, z) to (-x, -z, -y) before it is applied in
         // the bullet's local space. Example: an offset of (1, 2, 3) gives a local position of (-1,
         // -3, -2).
-        pKillCamera.transform.localPosition = new Vector3(-v.x, -v.z, -v.y);
+        pKillCamera.transform.localPosition = new Vector3(-killCamOffset.x, -killCamOffset.z, -killCamOffset.y);
         pKillCamera.transform.LookAt(aBulletGO.transform.position, Vector3.down);
 
         pKillCamToRealTime = false;
@@ -1037,10 +1037,10 @@ public class LevelScript : MonoBehaviour
 
     public void RemoveObject(string aGameObjectName)
     {
-        GameObject gameObject = GameObject.Find(aGameObjectName);
-        if (gameObject != null)
+        GameObject foundObject = GameObject.Find(aGameObjectName);
+        if (foundObject != null)
         {
-            Destroy(gameObject);
+            Destroy(foundObject);
         }
     }
 
@@ -1054,7 +1054,7 @@ public class LevelScript : MonoBehaviour
         EnterCutScene(aCutSceneName, null, null);
     }
 
-    public void EnterCutScene(string aCutSceneName, Transform tGivenStartDummy, Transform tGivenEndDummy)
+    public void EnterCutScene(string aCutSceneName, Transform aGivenStartDummy, Transform aGivenEndDummy)
     {
         // For each sound, cut it short.
         for (int i = 1; i < 8; i++)
@@ -1072,7 +1072,7 @@ public class LevelScript : MonoBehaviour
 
         Transform cutSceneStartDummy;
         Transform cutSceneEndDummy;
-        if (tGivenStartDummy == null)
+        if (aGivenStartDummy == null)
         {
             cutSceneStartDummy = pLevel.transform.Find(aCutSceneName + "_Start");
             cutSceneEndDummy = pLevel.transform.Find(aCutSceneName + "_End");
@@ -1086,8 +1086,8 @@ public class LevelScript : MonoBehaviour
         }
         else
         {
-            cutSceneStartDummy = tGivenStartDummy;
-            cutSceneEndDummy = tGivenEndDummy;
+            cutSceneStartDummy = aGivenStartDummy;
+            cutSceneEndDummy = aGivenEndDummy;
         }
 
         if (Data.level == 1 && aCutSceneName == "CamIntroMotherShipEnter")
@@ -1098,8 +1098,8 @@ public class LevelScript : MonoBehaviour
 
             Transform candyIntroWaypoint = pLevel.transform.Find("Spawner_CandyIntro");
             float candyIntroAngle = Vector3.Angle(candyIntroWaypoint.forward, Vector3.forward);
-            Vector3 candyIntroRight = candyIntroWaypoint.forward;
-            if (candyIntroRight.x < 0) { candyIntroAngle = -candyIntroAngle; }
+            Vector3 candyIntroForward = candyIntroWaypoint.forward;
+            if (candyIntroForward.x < 0) { candyIntroAngle = -candyIntroAngle; }
             GameData.player.playerScript.SetToPositionAndAngle(candyIntroWaypoint.position, candyIntroAngle);
         }
 
