@@ -61,8 +61,8 @@ public class PlayerScript : PlayerBaseScript
 	
 	private State pState;
 	
-	private float tHorAxis;
-	private float tVertAxis;
+	private float pHorAxis;
+	private float pVertAxis;
 	
 	private bool pHasJetpack;
 	
@@ -97,7 +97,7 @@ public class PlayerScript : PlayerBaseScript
 	
 	private float pSmashTimer = 0.0f;
 	
-	private bool tScopeActive;
+	private bool pScopeActive;
 	
 	private int pCurrentWeaponID;
 	
@@ -153,10 +153,10 @@ public class PlayerScript : PlayerBaseScript
 		
 		gameObject.AddComponent<MouseLook2> ().axes = MouseLook2.RotationAxes.MouseX;
 		
-		GameObject pFPSCamera = transform.Find("FPSCamera").gameObject as GameObject;
-		pFPSCamera.AddComponent<MouseLook2>().axes = MouseLook2.RotationAxes.MouseY;
+		GameObject tFPSCamera = transform.Find("FPSCamera").gameObject;
+		tFPSCamera.AddComponent<MouseLook2>().axes = MouseLook2.RotationAxes.MouseY;
 		// The first-person camera leaves out the skybox and map-system layers.
-		pFPSCamera.camera.cullingMask &= ~((1 << LayerMask.NameToLayer("Skybox")) | (1 << LayerMask.NameToLayer("mapsystem")));
+		tFPSCamera.camera.cullingMask &= ~((1 << LayerMask.NameToLayer("Skybox")) | (1 << LayerMask.NameToLayer("mapsystem")));
 		
 		pAnim["Run"].speed = 1.5f;
 		pAnim["RunBFG"].speed = 1.5f;
@@ -190,14 +190,14 @@ public class PlayerScript : PlayerBaseScript
 		
 		GameData.LockCursor = true;
 		
-		pFPSCamera.transform.Find("WeaponCamera").localPosition = GenericFunctionsScript.VectorFromList(Data.Shared["Camera"].d["Weapon"].d["Offset"].l);
+		tFPSCamera.transform.Find("WeaponCamera").localPosition = GenericFunctionsScript.VectorFromList(Data.Shared["Camera"].d["Weapon"].d["Offset"].l);
 		
-		pFPSCamera.camera.fov = Data.Shared["Camera"].d["FPS"].d["FoV"].f;
-		pFPSCamera.transform.Find("WeaponCamera").camera.fov = Data.Shared["Camera"].d["Weapon"].d["FoV"].f;
+		tFPSCamera.camera.fov = Data.Shared["Camera"].d["FPS"].d["FoV"].f;
+		tFPSCamera.transform.Find("WeaponCamera").camera.fov = Data.Shared["Camera"].d["Weapon"].d["FoV"].f;
 		
-		pFPSCamera.transform.Find("WeaponCamera").rotation = Quaternion.Euler(GenericFunctionsScript.VectorFromList(Data.Shared["Camera"].d["Weapon"].d["RotationOffset"].l));
+		tFPSCamera.transform.Find("WeaponCamera").rotation = Quaternion.Euler(GenericFunctionsScript.VectorFromList(Data.Shared["Camera"].d["Weapon"].d["RotationOffset"].l));
 
-		pFPSCamera.gameObject.AddComponent<FPSCameraScript>();
+		tFPSCamera.AddComponent<FPSCameraScript>();
 		
 		Health = string.Empty;
 		
@@ -217,16 +217,16 @@ public class PlayerScript : PlayerBaseScript
 		pWaterEffect.transform.localPosition = Vector3.zero;
 		pWaterEffect.transform.localRotation = Quaternion.identity;
 		
-		foreach(ParticleSystem tObj in pWaterEffect.GetComponentsInChildren<ParticleSystem>())
-		tObj.enableEmission = false;
+		foreach(ParticleSystem tParticle in pWaterEffect.GetComponentsInChildren<ParticleSystem>())
+		tParticle.enableEmission = false;
 		
 		pFudgeEffect = Loader.LoadGameObject("Shared", "Effects/Player/PlayerWalkInFudge");
 		pFudgeEffect.transform.parent = transform;
 		pFudgeEffect.transform.localPosition = Vector3.zero;
 		pFudgeEffect.transform.localRotation = Quaternion.identity;
 		
-		foreach(ParticleSystem tObj in pFudgeEffect.GetComponentsInChildren<ParticleSystem>())
-		tObj.enableEmission = false;
+		foreach(ParticleSystem tParticle in pFudgeEffect.GetComponentsInChildren<ParticleSystem>())
+		tParticle.enableEmission = false;
 		
 		if(pCurrentWeaponID == 6)
 		pPreviousWeapon = 1;
@@ -237,25 +237,25 @@ public class PlayerScript : PlayerBaseScript
 	{
 		if(Data.level == 5)
 		{
-			GumshipCameraScript gcs = GenericFunctionsScript.Search(GameObject.Find("Level5").transform, "PlayerGumship_Prefab").gameObject.GetComponentInChildren<GumshipCameraScript>();
+			GumshipCameraScript tGumshipCamScript = GenericFunctionsScript.Search(GameObject.Find("Level5").transform, "PlayerGumship_Prefab").gameObject.GetComponentInChildren<GumshipCameraScript>();
 			
 			if(GameData.LastView == "FPS")
-				gcs.SwitchToFPS();
+				tGumshipCamScript.SwitchToFPS();
 			else
-				gcs.SwitchToTPS();
+				tGumshipCamScript.SwitchToTPS();
 		} else {
 		
-			CameraModeSwitch tCAM = GameObject.Find("Level" + Data.level).GetComponent<CameraModeSwitch>();
+			CameraModeSwitch tCameraModeSwitch = GameObject.Find("Level" + Data.level).GetComponent<CameraModeSwitch>();
 			
 			if(GameData.LastView == "FPS")
 			{	
 				isInFirstPerson = true;
-				tCAM.SwitchToFPS();
+				tCameraModeSwitch.SwitchToFPS();
 			}
 			else
 			{
 				isInFirstPerson = false;
-				tCAM.SwitchToTPS();
+				tCameraModeSwitch.SwitchToTPS();
 			}
 		}
 	}
@@ -276,13 +276,13 @@ public class PlayerScript : PlayerBaseScript
 	
 	public void ConstructPlayer()
 	{
-		GameObject tCandy = Loader.LoadGameObject(GameData.playerModel, GameData.playerModel + "_Prefab") as GameObject;
+		GameObject tCandy = Loader.LoadGameObject(GameData.playerModel, GameData.playerModel + "_Prefab");
 		
-		Material tBodyTexture = Loader.LoadMaterial("Shared", "Characters/Candy_Material") as Material;
-		tBodyTexture.SetTexture("_MainTex", Loader.LoadTexture(GameData.playerModel, GameData.playerModel + "Skin" + GameData.playerTexture + "_Texture"));
+		Material tBodyMaterial = Loader.LoadMaterial("Shared", "Characters/Candy_Material");
+		tBodyMaterial.SetTexture("_MainTex", Loader.LoadTexture(GameData.playerModel, GameData.playerModel + "Skin" + GameData.playerTexture + "_Texture"));
 		
-		Material tBagTexture = Loader.LoadMaterial("Shared", "Characters/CandyBag_Material") as Material;
-		tBagTexture.SetTexture("_MainTex", Loader.LoadTexture(GameData.playerModel, GameData.playerModel + "Bag1_Texture"));
+		Material tBagMaterial = Loader.LoadMaterial("Shared", "Characters/CandyBag_Material");
+		tBagMaterial.SetTexture("_MainTex", Loader.LoadTexture(GameData.playerModel, GameData.playerModel + "Bag1_Texture"));
 		
 		Material[] mats = tCandy.transform.GetChild(0).renderer.materials;
 		
@@ -293,8 +293,8 @@ public class PlayerScript : PlayerBaseScript
 		
 		pAnim = tCandy.animation;
 		
-		mats[0] = tBodyTexture;
-		mats[1] = tBagTexture;
+		mats[0] = tBodyMaterial;
+		mats[1] = tBagMaterial;
 		
 		tCandy.transform.GetChild(0).renderer.materials = mats;
 		
@@ -303,7 +303,7 @@ public class PlayerScript : PlayerBaseScript
 		tCandy.transform.localRotation = Quaternion.Euler(0, 180, 0);
 		tCandy.name = "TPSPlayer";
 		
-		GameObject tFPSCamera = Loader.LoadGameObject("Shared", "FPSCamera1") as GameObject;
+		GameObject tFPSCamera = Loader.LoadGameObject("Shared", "FPSCamera1");
 		tFPSCamera.transform.parent = transform;
 		tFPSCamera.transform.localPosition = new Vector3(0, 1.35f, 0);
 		tFPSCamera.name = "FPSCamera";
@@ -395,7 +395,7 @@ public class PlayerScript : PlayerBaseScript
 
 	void Start ()
 	{
-		GameObject tSparkle = Loader.LoadGameObject("Shared", "Effects/CheckpointSparkle") as GameObject;
+		GameObject tSparkle = Loader.LoadGameObject("Shared", "Effects/CheckpointSparkle");
 		tSparkle.transform.position = transform.position - (Vector3.up*2);
 		tSparkle.transform.parent = transform;
 		
@@ -410,7 +410,7 @@ public class PlayerScript : PlayerBaseScript
 	{
 		// Walk effects are turned off whenever the player is airborne, idle, jetpacking or
 		// jumping. InputWalk turns them back on only while moving on the ground.
-		if(!pController.IsGrounded() || (tVertAxis == 0 && tHorAxis == 0) || GameData.jetpackInUse || pController.IsJumping())
+		if(!pController.IsGrounded() || (pVertAxis == 0 && pHorAxis == 0) || GameData.jetpackInUse || pController.IsJumping())
 		{
 			foreach(ParticleSystem tParticle in pFudgeEffect.GetComponentsInChildren<ParticleSystem>())
 				tParticle.enableEmission = false;
@@ -461,10 +461,9 @@ public class PlayerScript : PlayerBaseScript
 		}
 		else
 		{
-			Vector3 tPlayer = transform.position;
 			
 			// Dropping below y = -50 counts as falling out of the level.
-			if(tPlayer.y < -50.0f)
+			if(transform.position.y < -50.0f)
 				FallToDeath();
 		}
 		
@@ -715,8 +714,8 @@ public class PlayerScript : PlayerBaseScript
 				{
 					pNotSwitchedYet = false;
 					
-					foreach(GameObject tObj in GameData.player.WeaponParticleSystems)
-						Destroy(tObj);
+					foreach(GameObject tWeaponParticles in GameData.player.WeaponParticleSystems)
+						Destroy(tWeaponParticles);
 					
 					// An ID of 0 comes from cycling up past the last slot; it wraps to 6 so that
 					// the TPSWeapons index below stays in range 0..5.
@@ -771,8 +770,8 @@ public class PlayerScript : PlayerBaseScript
 				{
 					pNotSwitchedYet = false;
 					
-					foreach(GameObject tObj in GameData.player.WeaponParticleSystems)
-						Destroy(tObj);
+					foreach(GameObject tWeaponParticles in GameData.player.WeaponParticleSystems)
+						Destroy(tWeaponParticles);
 					
 					if(pCurrentWeaponID - 1 < 0)
 						pCurrentWeaponID = 6;
@@ -846,12 +845,12 @@ public class PlayerScript : PlayerBaseScript
 		
 		// Raw key values are read again after InputWalk clamped them, so the air-steering below
 		// uses the unclamped axes.
-		tHorAxis = GameData.player.keyInput.leftRightKey;
-		tVertAxis = GameData.player.keyInput.updownKey;
+		pHorAxis = GameData.player.keyInput.leftRightKey;
+		pVertAxis = GameData.player.keyInput.updownKey;
 		
 		// The lerp timer only counts down when at least one axis is idle. A jump sets it to 1,
 		// which snaps pMovementVector to zero in the lerp below.
-		if(tHorAxis == 0 || tVertAxis == 0)
+		if(pHorAxis == 0 || pVertAxis == 0)
 			pMovementVectorLerpTimer -= Time.deltaTime;
 		
 		pMovementVector = Vector3.Lerp(pMovementVector, Vector3.zero, pMovementVectorLerpTimer);
@@ -860,15 +859,15 @@ public class PlayerScript : PlayerBaseScript
 		// clear that component at once.
 		if(!pController.IsGrounded())
 		{	
-			if(tHorAxis != 0)
-				pMovementVector = new Vector3(tHorAxis, 0, pMovementVector.z);
+			if(pHorAxis != 0)
+				pMovementVector = new Vector3(pHorAxis, 0, pMovementVector.z);
 			
-			if(tVertAxis != 0)
-				pMovementVector = new Vector3(pMovementVector.x, 0, tVertAxis);
+			if(pVertAxis != 0)
+				pMovementVector = new Vector3(pMovementVector.x, 0, pVertAxis);
 		}
 		
 		//Update Low Health status to update player animation
-		if(GameData.player.health <= 20 && tHorAxis == 0 && tVertAxis == 0)
+		if(GameData.player.health <= 20 && pHorAxis == 0 && pVertAxis == 0)
 		{
 			Health = "LowHealth";
 			
@@ -1092,30 +1091,30 @@ public class PlayerScript : PlayerBaseScript
 
 	protected void InputWalk ()
 	{
-		tHorAxis = GameData.player.keyInput.leftRightKey;
-		tVertAxis = GameData.player.keyInput.updownKey;
+		pHorAxis = GameData.player.keyInput.leftRightKey;
+		pVertAxis = GameData.player.keyInput.updownKey;
 		
 		if(pController.IsGrounded())
 		{
 			// On the ground analogue input is snapped to -1, 0 or 1. An axis is also zeroed unless
 			// one of its keys is held, which stops any leftover axis value from drifting.
-			if(tHorAxis > 0) tHorAxis = 1;
-			if(tHorAxis < 0) tHorAxis = -1;
-			if(tVertAxis > 0) tVertAxis = 1;
-			if(tVertAxis < 0) tVertAxis = -1;
+			if(pHorAxis > 0) pHorAxis = 1;
+			if(pHorAxis < 0) pHorAxis = -1;
+			if(pVertAxis > 0) pVertAxis = 1;
+			if(pVertAxis < 0) pVertAxis = -1;
 			
 			if(!Input.GetKey(KeyCode.W) && !Input.GetKey(KeyCode.S) && !Input.GetKey(KeyCode.UpArrow) && !Input.GetKey(KeyCode.DownArrow))
-				tVertAxis = 0;
+				pVertAxis = 0;
 			if(!Input.GetKey(KeyCode.A) && !Input.GetKey(KeyCode.D) && !Input.GetKey(KeyCode.LeftArrow) && !Input.GetKey(KeyCode.RightArrow))
-				tHorAxis = 0;
+				pHorAxis = 0;
 			
 		}
 					
 		// While melee, BFG smash or a grenade throw runs, the player cannot move.
 		if (pBFGSmash || pMelee || throwingGrenade || GameData.disableInput)
-			tHorAxis = tVertAxis = 0;
+			pHorAxis = pVertAxis = 0;
 		
-		Vector3 forward = new Vector3(tHorAxis, 0, tVertAxis);
+		Vector3 forward = new Vector3(pHorAxis, 0, pVertAxis);
 		
 		if(pFlyMode && !GameData.disableInput)
 		{
@@ -1126,10 +1125,10 @@ public class PlayerScript : PlayerBaseScript
 			if(Input.GetKey(KeyCode.Space))
 				transform.position += Vector3.up * 1;
 		
-			forward = new Vector3(tHorAxis, 0, tVertAxis);
+			forward = new Vector3(pHorAxis, 0, pVertAxis);
 		}
 		else
-			forward = new Vector3(tHorAxis, 0, tVertAxis);
+			forward = new Vector3(pHorAxis, 0, pVertAxis);
 		
 		// This squares the input magnitude so that small stick values give slower steps; for
 		// example 0.5 becomes 0.25. The input is capped at length 1 first, so diagonal keys
@@ -1150,55 +1149,55 @@ public class PlayerScript : PlayerBaseScript
 		{
 			if(!isInFirstPerson)
 			{
-				if(tVertAxis == 0 && tHorAxis == 0 && !pIsShooting)
+				if(pVertAxis == 0 && pHorAxis == 0 && !pIsShooting)
 					pBackToIdle = true;
 
-				if(tVertAxis > 0.1f && tHorAxis == 0 && !pMelee && !throwingGrenade)
+				if(pVertAxis > 0.1f && pHorAxis == 0 && !pMelee && !throwingGrenade)
 				{
 					pBFGSmash = false;
 					pAnim.CrossFade("Run" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tVertAxis < -0.1f && tHorAxis == 0)
+				if(pVertAxis < -0.1f && pHorAxis == 0)
 				{
 					pMelee = false;
 					pBFGSmash = false;
 					pAnim.CrossFade("RunBack" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tHorAxis > 0.1f && tVertAxis == 0)
+				if(pHorAxis > 0.1f && pVertAxis == 0)
 				{
 					pAnim.CrossFade("StrafeRight" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tHorAxis < -0.1f && tVertAxis == 0)
+				if(pHorAxis < -0.1f && pVertAxis == 0)
 				{
 					pAnim.CrossFade("StrafeLeft" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tHorAxis > 0.1f && tVertAxis > 0.1f)
+				if(pHorAxis > 0.1f && pVertAxis > 0.1f)
 				{
 					pAnim.CrossFade("RunRight" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tHorAxis < -0.1f && tVertAxis > 0.1f)
+				if(pHorAxis < -0.1f && pVertAxis > 0.1f)
 				{
 					pAnim.CrossFade("RunLeft" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tHorAxis < -0.1f && tVertAxis < -0.1f)
+				if(pHorAxis < -0.1f && pVertAxis < -0.1f)
 				{
 					pAnim.CrossFade("RunLeftBack" + BFG + Grenade, 0.1f);
 				}
 				
-				if(tHorAxis > 0.1f && tVertAxis < -0.1f)
+				if(pHorAxis > 0.1f && pVertAxis < -0.1f)
 				{
 					pAnim.CrossFade("RunRightBack" + BFG + Grenade, 0.1f);
 				}
 				
 				// StopAllCoroutines here cuts off running fire, melee and throw coroutines, so
 				// idle only starts when none of their flags are set.
-				if(tVertAxis == 0 && tHorAxis == 0 && pBackToIdle && !Input.GetMouseButton(0) && !pMelee && !pIsChangingWeapon && pController.IsGrounded() && !pBFGSmash && !throwingGrenade)
+				if(pVertAxis == 0 && pHorAxis == 0 && pBackToIdle && !Input.GetMouseButton(0) && !pMelee && !pIsChangingWeapon && pController.IsGrounded() && !pBFGSmash && !throwingGrenade)
 				{
 					StopAllCoroutines();
 					pAnim.CrossFade("Idle" + Health + BFG + Grenade, 0.4f);
@@ -1207,18 +1206,18 @@ public class PlayerScript : PlayerBaseScript
 			}
 			else
 			{
-				if(!pIsShooting && tVertAxis == 0 && tHorAxis == 0 && !pMelee && !pIsChangingWeapon && pBackToIdle && !Input.GetMouseButton(0) && pController.IsGrounded() && !pBFGSmash && !throwingGrenade)
+				if(!pIsShooting && pVertAxis == 0 && pHorAxis == 0 && !pMelee && !pIsChangingWeapon && pBackToIdle && !Input.GetMouseButton(0) && pController.IsGrounded() && !pBFGSmash && !throwingGrenade)
 				pAnimFPS.CrossFade("Idle" + BFG + Grenade, 0.3f);
 				
 				if(!pIsShooting)
-				if(tVertAxis != 0 || tHorAxis != 0)
+				if(pVertAxis != 0 || pHorAxis != 0)
 				if(!pMelee && !pIsChangingWeapon && pBackToIdle && !Input.GetMouseButton(0) && pController.IsGrounded() && !pBFGSmash && !throwingGrenade)
 					pAnimFPS.CrossFade("Run" + BFG + Grenade, 0.3f);
 			}
 			
 			GameObject tObjBelowMe = ObjectUnderPlayer();
 			
-			if(tVertAxis != 0 || tHorAxis != 0)
+			if(pVertAxis != 0 || pHorAxis != 0)
 			{
 				if(pController.IsGrounded() && !GameData.jetpackInUse && !pController.IsJumping())
 				{
@@ -1303,7 +1302,7 @@ public class PlayerScript : PlayerBaseScript
 				}
 			}
 			
-			if((tVertAxis == 0 && tHorAxis == 0) || Input.GetKey(KeyCode.Space))
+			if((pVertAxis == 0 && pHorAxis == 0) || Input.GetKey(KeyCode.Space))
 			pBackToIdle = true;
 			
 			if(tObjBelowMe != null && tObjBelowMe.layer == GameData.waterLayer && Data.level == 4)
@@ -1391,14 +1390,14 @@ public class PlayerScript : PlayerBaseScript
 				
 				for(int i = 0; i < 5; i++)
 				{
-					GameObject tBloodEffect = Loader.LoadGameObject("Shared", "Effects/BloodHit1") as GameObject;
+					GameObject tBloodEffect = Loader.LoadGameObject("Shared", "Effects/BloodHit1");
 					tBloodEffect.transform.position = tCollider.transform.position;
 					tBloodEffect.transform.rotation = Quaternion.LookRotation(-transform.right);
 					tBloodEffect.transform.parent = tCollider.transform;
 					
 					Destroy(tBloodEffect, tBloodEffect.transform.GetChild(0).GetComponent<ParticleSystem>().duration);
 				}
-				GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact") as GameObject;
+				GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact");
 				tImpactEffect.transform.position = tCollider.transform.position;
 				tImpactEffect.transform.rotation = Quaternion.LookRotation(transform.position - tCollider.transform.position);
 				tImpactEffect.transform.parent = tCollider.transform;
@@ -1440,14 +1439,14 @@ public class PlayerScript : PlayerBaseScript
 				
 				for(int i = 0; i < 5; i++)
 				{
-					GameObject tBloodEffect = Loader.LoadGameObject("Shared", "Effects/BloodHit1") as GameObject;
+					GameObject tBloodEffect = Loader.LoadGameObject("Shared", "Effects/BloodHit1");
 					tBloodEffect.transform.position = tCollider.transform.position;
 					tBloodEffect.transform.rotation = Quaternion.LookRotation(-transform.right);
 					tBloodEffect.transform.parent = tCollider.transform;
 					
 					Destroy(tBloodEffect, tBloodEffect.transform.GetChild(0).GetComponent<ParticleSystem>().duration);
 				}
-				GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact") as GameObject;
+				GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact");
 				tImpactEffect.transform.position = tCollider.transform.position;
 				tImpactEffect.transform.rotation = Quaternion.LookRotation(transform.position - tCollider.transform.position);
 				tImpactEffect.transform.parent = tCollider.transform;
@@ -1538,7 +1537,7 @@ public class PlayerScript : PlayerBaseScript
 					
 					Scripts.interfaceScript.Scope(true);
 					
-					tScopeActive = true;
+					pScopeActive = true;
 					
 					Scripts.audioManager.PlaySFX("Weapons/SniperScopeIn");
 				}
@@ -1547,13 +1546,13 @@ public class PlayerScript : PlayerBaseScript
 				{
 					Scripts.interfaceScript.Scope(false);
 					
-					tScopeActive = false;
+					pScopeActive = false;
 					
 					Scripts.audioManager.PlaySFX("Weapons/SniperScopeOut");
 				}
 				
 				
-				if((Input.GetMouseButton(1) || Input.GetAxis("Zoom") > 0 || Input.GetKey(KeyCode.E)) && tScopeActive)
+				if((Input.GetMouseButton(1) || Input.GetAxis("Zoom") > 0 || Input.GetKey(KeyCode.E)) && pScopeActive)
 				{
 					if(GameData.wasInThirdPerson)
 					{	
@@ -1571,7 +1570,7 @@ public class PlayerScript : PlayerBaseScript
 					if(GameData.sniperZoomActive)
 					{
 						GameData.sniperZoomActive = false;
-						tScopeActive = false;
+						pScopeActive = false;
 						pCurrentWep.transform.Find("SniperRifle").renderer.enabled = true;
 						GameObject.Find("Player_Prefab").transform.Find("FPSCamera/CandyArms_Prefab").renderer.enabled = true;
 						GetActiveCamera().fov = Data.Shared["Camera"].d["FPS"].d["FoV"].f;
@@ -1590,12 +1589,12 @@ public class PlayerScript : PlayerBaseScript
 		}
 		else
 		{
-			tScopeActive = false;
+			pScopeActive = false;
 			GameData.sniperZoomActive = false;
 			GetActiveCamera().fov = Data.Shared["Camera"].d[isInFirstPerson ? "FPS" : "Default"].d["FoV"].f;
 		}
 		
-		if(!tScopeActive && !Input.GetMouseButton(2))
+		if(!pScopeActive && !Input.GetMouseButton(2))
 			GetActiveCamera().fov = Data.Shared["Camera"].d[isInFirstPerson ? "FPS" : "Default"].d["FoV"].f;
 		
 		// Any frame with no zoom input drops the scope completely. This covers release events
@@ -1604,7 +1603,7 @@ public class PlayerScript : PlayerBaseScript
 		{
 			Scripts.interfaceScript.Scope(false);
 				
-			tScopeActive = false;
+			pScopeActive = false;
 			
 			if(GameData.sniperZoomActive)
 			{
@@ -1645,9 +1644,9 @@ public class PlayerScript : PlayerBaseScript
 					
 					if(!isInFirstPerson)
 					{
-						float tResult = (GetActiveCamera().transform.position - transform.position).sqrMagnitude;
+						float tCameraSqrDistance = (GetActiveCamera().transform.position - transform.position).sqrMagnitude;
 					
-						if(tHit.distance * tHit.distance < tResult)
+						if(tHit.distance * tHit.distance < tCameraSqrDistance)
 							tAimpoint = GetActiveCamera().transform.position + GetActiveCamera().transform.forward * 1000;
 					}
 				}
@@ -1656,16 +1655,14 @@ public class PlayerScript : PlayerBaseScript
 					tAimpoint = GetActiveCamera().transform.position + GetActiveCamera().transform.forward * 1000;
 				}
 				
-				Vector3 tRealAimpoint = tAimpoint;
-				
 				if(!isInFirstPerson)
 				{
 					// Fire reports whether a shot went off. Third person only plays the shoot clip
 					// when standing still, so the run clips are not overridden.
-					if(pCurrentWep.GetComponent<WeaponScript>().Fire(tRealAimpoint) && tVertAxis == 0 && tHorAxis == 0)
+					if(pCurrentWep.GetComponent<WeaponScript>().Fire(tAimpoint) && pVertAxis == 0 && pHorAxis == 0)
 				    	StartCoroutine ("ShootTPSAnim");
 				}
-				else if(pCurrentWep.GetComponent<WeaponScript>().Fire(tRealAimpoint))
+				else if(pCurrentWep.GetComponent<WeaponScript>().Fire(tAimpoint))
 					StartCoroutine ("ShootFPSAnim");
 			}
 		}
@@ -1675,7 +1672,7 @@ public class PlayerScript : PlayerBaseScript
 	{
 		Scripts.interfaceScript.Scope(false);
 		
-		tScopeActive = false;
+		pScopeActive = false;
 		
 		
 			GameData.sniperZoomActive = false;
@@ -1738,7 +1735,7 @@ public class PlayerScript : PlayerBaseScript
 	
 	public void InputCycleWeapon ()
 	{
-		if(tScopeActive || pAimZoomTimer > 0 || GameData.disableInput)
+		if(pScopeActive || pAimZoomTimer > 0 || GameData.disableInput)
 			return;
 		
 		if(Input.GetButtonDown("CycleUp") || Input.GetAxis("Mouse ScrollWheel") > 0)
@@ -1894,14 +1891,14 @@ public class PlayerScript : PlayerBaseScript
 					
 					for(int i = 0; i < 5; i++)
 					{
-						GameObject tBloodEffect = Loader.LoadGameObject("Shared", "Effects/BloodHit1") as GameObject;
+						GameObject tBloodEffect = Loader.LoadGameObject("Shared", "Effects/BloodHit1");
 						tBloodEffect.transform.position = tCollider.transform.position;
 						tBloodEffect.transform.rotation = Quaternion.LookRotation(-transform.right);
 						tBloodEffect.transform.parent = tCollider.transform;
 						
 						Destroy(tBloodEffect, tBloodEffect.transform.GetChild(0).GetComponent<ParticleSystem>().duration);
 					}
-					GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact") as GameObject;
+					GameObject tImpactEffect = Loader.LoadGameObject("Shared", "Effects/BulletImpacts/MeleeImpact");
 					tImpactEffect.transform.position = tCollider.transform.position;
 					tImpactEffect.transform.parent = tCollider.transform;
 					tImpactEffect.transform.LookAt(transform);
@@ -1916,7 +1913,7 @@ public class PlayerScript : PlayerBaseScript
 		if(Data.pause || GameData.sniperZoomActive || GameData.disableInput)
 			return;
 		
-		if(tScopeActive || pAimZoomTimer > 0)
+		if(pScopeActive || pAimZoomTimer > 0)
 			return;
 		
 		//Set weapon to SMG number one
@@ -2062,8 +2059,8 @@ public class PlayerScript : PlayerBaseScript
 			
 		// Unlike SetWeapon, this swaps the visible weapon at once with no animation. It stops
 		// early if the gun for that slot is not obtained.
-		foreach(GameObject tObj in GameData.player.WeaponParticleSystems)
-			Destroy(tObj);
+		foreach(GameObject tWeaponParticles in GameData.player.WeaponParticleSystems)
+			Destroy(tWeaponParticles);
 	
 		bool tContainsGun = false;
 		foreach(string tName in GameData.player.obtainedWeapons)
@@ -2088,8 +2085,8 @@ public class PlayerScript : PlayerBaseScript
 	
 	private void DisableAllTPSWeapons ()
 	{
-		foreach(GameObject tObj in GameData.player.TPSWeapons)
-			tObj.SetActive(false);
+		foreach(GameObject tWeapon in GameData.player.TPSWeapons)
+			tWeapon.SetActive(false);
 	}
 
 	public override void Damage (float damage)
@@ -2285,13 +2282,13 @@ public class PlayerScript : PlayerBaseScript
 		if(Physics.Raycast(tCameraRayCast, out tHit, 1000, pRayCastEnemies) && tHit.collider.transform.parent != null)
 		{
 			// Only head hits return the enemy for the kill cam.
-			EnemyScript tScript = tHit.collider.transform.parent.gameObject.GetComponent<EnemyScript>();
+			EnemyScript tEnemyScript = tHit.collider.transform.parent.gameObject.GetComponent<EnemyScript>();
 			
-			if(tScript != null)
+			if(tEnemyScript != null)
 			{
 				if(tHit.collider.name.Contains("Head"))
 				{
-					return tScript;
+					return tEnemyScript;
 				}
 				else return null;
 			}
