@@ -575,8 +575,8 @@ public class EnemyGumShipScript : EnemyScript
         Scripts.levelScript.EnemyKilled(pScore, false);
 
         //Remove collider from the parent so it does not get hit... ideally we would only remove the collider from the parent not the actual enemy gameObject.
-        Collider[] Array = gameObject.GetComponentsInChildren<Collider>();
-        foreach (Collider item in Array)
+        Collider[] Colliders = gameObject.GetComponentsInChildren<Collider>();
+        foreach (Collider item in Colliders)
         {
             Destroy(item);
         }
