@@ -151,7 +151,7 @@ public class BossScript : EnemyScript {
         float lYPos = pAnimMesh.transform.position.y;
         pAnimMesh.transform.parent = transform;
         pAnimMesh.transform.localPosition = new Vector3(0f, lYPos, 0f);
-        pAnimMesh.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        pAnimMesh.transform.localRotation = Quaternion.identity;
         
         // Every clip loops by default. The crash clip instead holds its last pose after it ends.
         pAnimMesh.animation.wrapMode = WrapMode.Loop;
@@ -1532,7 +1532,7 @@ public class BossScript : EnemyScript {
         lBarf.AddComponent<BarfProjectileScript>().Initialize(
             pMotherShipProps["Phase3"].d["ProjectileDamage"].f * pDiffSetting["DamageMultiplier"].f,
             pPlayerGO.transform,
-            new Vector3(0f, 0f, 0f),
+            Vector3.zero,
             pMotherShipProps["Phase3"].d["Projectile"].s
         );
         GameObject lTrail = Loader.LoadGameObject("Shared", "Effects/Projectiles/MotherShipBarfTrail_Prefab");

@@ -73,7 +73,7 @@ public class PlayerGumshipScript : PlayerBaseScript {
 		//parent sound audioManager to player
         Scripts.audioManager.transform.parent=transform;
 		Scripts.audioManager.transform.localPosition=Vector3.zero;
-		Scripts.audioManager.transform.localRotation=Quaternion.Euler(0.0f,0.0f,0.0f);
+		Scripts.audioManager.transform.localRotation=Quaternion.identity;
 
         //level, used to speed up or slow down the path the player is following
         pLevel = GameObject.Find("Level"+Data.level);
