@@ -185,11 +185,11 @@ public class CameraScript : MonoBehaviour {
 	/// Also syncs yaw x so the next mouse input continues from this rotation; pitch y is left as it
 	/// was.
 	/// </summary>
-	public void SetRotation(Quaternion rotation){
-		transform.rotation = rotation;
-		soldier.rotation = rotation;
-		target.rotation = rotation;
-		x = rotation.eulerAngles.y;
+	public void SetRotation(Quaternion aRotation){
+		transform.rotation = aRotation;
+		soldier.rotation = aRotation;
+		target.rotation = aRotation;
+		x = aRotation.eulerAngles.y;
 	}
 	
 	public void SetPitch(float anAngle){

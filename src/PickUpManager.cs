@@ -194,7 +194,7 @@ public class PickUpManager : MonoBehaviour {
 	/// </summary>
 	public GameObject SpawnPickUp(string aPickUpType, string aPickUpName, Transform aTransform) {
 		GameObject tempGO = null;
-		GameObject tempPickUp = null;
+		GameObject tempShadow = null;
 		
 		// Special case CupCake.
 		if (aPickUpType == "CupCake") {
@@ -222,12 +222,12 @@ public class PickUpManager : MonoBehaviour {
 			tempGO.transform.position = hits.point;
 			
 			// Create a shadow rotated over the track's normal
-			tempPickUp = Loader.LoadGameObject("Shared", "PickUps/PickUp_Shadow_Prefab");
-			tempPickUp.name = tempGO.name + "Shadow";
+			tempShadow = Loader.LoadGameObject("Shared", "PickUps/PickUp_Shadow_Prefab");
+			tempShadow.name = tempGO.name + "Shadow";
 			// Lifted 0.01 along the hit normal and turned so its forward points along that normal.
-			tempPickUp.transform.position = hits.point + hits.normal * 0.01f;
-			tempPickUp.transform.LookAt(hits.point + hits.normal);
-			tempPickUp.transform.parent = pPickUpGroup.transform;
+			tempShadow.transform.position = hits.point + hits.normal * 0.01f;
+			tempShadow.transform.LookAt(hits.point + hits.normal);
+			tempShadow.transform.parent = pPickUpGroup.transform;
 		} else {
 			tempGO.transform.position = aTransform.position;
 		}
