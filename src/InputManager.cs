@@ -20,9 +20,9 @@ public class InputManager
 		if ( Data.pausingAllowed )
 		{		
 			// GetKeyDown is true only on the press frame, so holding the key toggles pause once.
-			bool key = Input.GetKeyDown( KeyCode.P ) || Input.GetKeyDown( KeyCode.Escape );
+			bool pauseKeyDown = Input.GetKeyDown( KeyCode.P ) || Input.GetKeyDown( KeyCode.Escape );
 		
-			if ( key )
+			if ( pauseKeyDown )
 			{
 				if ( Data.pause )
 				{			
