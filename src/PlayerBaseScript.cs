@@ -11,7 +11,7 @@ public class PlayerBaseScript : MonoBehaviour {
 	/// <summary>
 	/// Every write is copied to GameData.player.health, which keeps the shared player data in step.
 	/// </summary>
-	new public float health {
+	public float health {
 		get { return pHealth; }
 		set { pHealth = value; GameData.player.health = pHealth; }
 	}
