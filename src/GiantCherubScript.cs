@@ -51,8 +51,7 @@ public class GiantCherubScript : EnemyScript
 		base.transform.localScale = new Vector3(this.pScale, this.pScale, this.pScale);
 		base.rigidbody.useGravity = false;
 		this.pAnimMesh = Loader.LoadGameObject(this.pEnemyType, this.pProps["Model"].s + "_Prefab");
-		Vector3 position = this.pAnimMesh.transform.position;
-		float y = position.y;
+		float y = this.pAnimMesh.transform.position.y;
 		this.pAnimMesh.transform.parent = base.transform;
 		this.pAnimMesh.transform.localPosition = new Vector3(0f, y, 0f);
 		this.pAnimMesh.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
@@ -102,12 +101,12 @@ public class GiantCherubScript : EnemyScript
 	}
 	private void CalculateActualAngles()
 	{
-		Vector3 vector = this.pPlayerGO.transform.position - base.transform.position;
-		Vector3 a = new Vector3(vector.x, 0f, vector.z);
+		Vector3 toPlayer = this.pPlayerGO.transform.position - base.transform.position;
+		Vector3 flatToPlayer = new Vector3(toPlayer.x, 0f, toPlayer.z);
 		// Signed yaw to the player: angle from world forward on the ground plane, negative when
 		// the player is to the left (x < 0).
-		this.pActualYawAngle = Vector3.Angle(Vector3.forward, a);
-		if (a.x < 0f)
+		this.pActualYawAngle = Vector3.Angle(Vector3.forward, flatToPlayer);
+		if (flatToPlayer.x < 0f)
 		{
 			this.pActualYawAngle = -this.pActualYawAngle;
 		}
@@ -192,12 +191,12 @@ public class GiantCherubScript : EnemyScript
 			// spent and the body faces the player within 1 degree on the ground plane.
 			if (this.pDistToPlayerSQR <= this.pRangedRangeSQR && this.pMeleeRangeSQR <= this.pDistToPlayerSQR && this.pFireCooldown <= 0f)
 			{
-				Vector3 vector = this.pPlayerGO.transform.position - base.transform.position;
-				Vector2 vector2 = new Vector2(vector.x, vector.z);
-				vector2.Normalize();
-				Vector2 a = new Vector2(base.transform.forward.x, base.transform.forward.z);
-				float num = Vector2.Angle(a, vector2);
-				if (num < 1f)
+				Vector3 toPlayer = this.pPlayerGO.transform.position - base.transform.position;
+				Vector2 flatToPlayer = new Vector2(toPlayer.x, toPlayer.z);
+				flatToPlayer.Normalize();
+				Vector2 flatForward = new Vector2(base.transform.forward.x, base.transform.forward.z);
+				float angle = Vector2.Angle(flatForward, flatToPlayer);
+				if (angle < 1f)
 				{
 					this.pState = GiantCherubScript.STATE.IDLEANDFIRE;
 					return;
@@ -229,11 +228,11 @@ public class GiantCherubScript : EnemyScript
 			}
 			if (this.pFireAnimTimer >= 0f)
 			{
-				float num2 = this.pFireAnimTimer;
+				float lastFireAnimTimer = this.pFireAnimTimer;
 				this.pFireAnimTimer -= Time.deltaTime;
 				// Fires exactly once per shot: only the frame whose timer step crosses
 				// pFireAnimTime triggers the arrow, whatever the frame rate.
-				if (this.pFireAnimTimer < this.pFireAnimTime && this.pFireAnimTime < num2)
+				if (this.pFireAnimTimer < this.pFireAnimTime && this.pFireAnimTime < lastFireAnimTimer)
 				{
 					this.ActualFireArrow();
 				}
@@ -298,17 +297,17 @@ public class GiantCherubScript : EnemyScript
 		// A y at or below -998 marks that no initial move point is set.
 		if (this.pInitialMoveToPoint.y > -998f)
 		{
-			Vector3 vector = this.pInitialMoveToPoint - base.transform.position;
+			Vector3 toMovePoint = this.pInitialMoveToPoint - base.transform.position;
 			// Pushes toward the target only while its speed is under pMoveSpeed; squared values
 			// avoid a square root.
-			if (vector.sqrMagnitude > 2f && base.rigidbody.velocity.sqrMagnitude < this.pMoveSpeedSqr)
+			if (toMovePoint.sqrMagnitude > 2f && base.rigidbody.velocity.sqrMagnitude < this.pMoveSpeedSqr)
 			{
-				base.rigidbody.AddForceAtPosition(vector.normalized * this.pMoveSpeed, base.rigidbody.worldCenterOfMass);
+				base.rigidbody.AddForceAtPosition(toMovePoint.normalized * this.pMoveSpeed, base.rigidbody.worldCenterOfMass);
 			}
 			// Damps velocity within 5 units of the target, harder within 3 units.
-			if (vector.sqrMagnitude < 25f)
+			if (toMovePoint.sqrMagnitude < 25f)
 			{
-				if (vector.sqrMagnitude > 9f)
+				if (toMovePoint.sqrMagnitude > 9f)
 				{
 					base.rigidbody.velocity *= 0.9f;
 				}
@@ -320,35 +319,35 @@ public class GiantCherubScript : EnemyScript
 		}
 		if (this.pAimToPlayer)
 		{
-			Vector3 vector2 = this.pPlayerGO.transform.position - base.transform.position;
-			Vector2 vector3 = new Vector2(vector2.x, vector2.z);
-			vector3.Normalize();
-			Vector2 vector4 = new Vector2(base.transform.forward.x, base.transform.forward.z);
-			float num = Vector2.Angle(vector4, vector3);
-			if (num > 1f)
+			Vector3 toPlayer = this.pPlayerGO.transform.position - base.transform.position;
+			Vector2 flatToPlayer = new Vector2(toPlayer.x, toPlayer.z);
+			flatToPlayer.Normalize();
+			Vector2 flatForward = new Vector2(base.transform.forward.x, base.transform.forward.z);
+			float angle = Vector2.Angle(flatForward, flatToPlayer);
+			if (angle > 1f)
 			{
-				Vector2 lhs = new Vector2(base.transform.right.x, base.transform.right.z);
+				Vector2 flatRight = new Vector2(base.transform.right.x, base.transform.right.z);
 				// Positive dot with the right vector means the player is on the right, so it yaws
 				// toward them; torque is full above 5 degrees and scales with the angle below,
 				// e.g. 2 degrees gives 2 * pScale.
-				if (Vector2.Dot(lhs, vector3) > 0f)
+				if (Vector2.Dot(flatRight, flatToPlayer) > 0f)
 				{
-					if ((double)num > 5.0)
+					if (angle > 5f)
 					{
 						base.rigidbody.AddTorque(Vector3.up * this.pScale);
 					}
 					else
 					{
-						base.rigidbody.AddTorque(Vector3.up * this.pScale * num);
+						base.rigidbody.AddTorque(Vector3.up * this.pScale * angle);
 					}
 				}
-				else if ((double)num > 5.0)
+				else if (angle > 5f)
 				{
 					base.rigidbody.AddTorque(Vector3.down * this.pScale);
 				}
 				else
 				{
-					base.rigidbody.AddTorque(Vector3.down * this.pScale * num);
+					base.rigidbody.AddTorque(Vector3.down * this.pScale * angle);
 				}
 			}
 		}
@@ -363,7 +362,7 @@ public class GiantCherubScript : EnemyScript
 		}
 		this.pAnimMesh.animation.CrossFade("Hit" + (this.pNextHitAnim + 1), 0.05f);
 		// Cycles the hit clips Hit1, Hit2, Hit3 in turn; the index stays in 0..2.
-		this.pNextHitAnim = (this.pNextHitAnim += 1) % 3;
+		this.pNextHitAnim = (this.pNextHitAnim + 1) % 3;
 		this.pHitTime = GiantCherubScript.HITLENGTH;
 		this.pState = GiantCherubScript.STATE.HIT;
 	}
@@ -376,22 +375,22 @@ public class GiantCherubScript : EnemyScript
 	private void ActualFireArrow()
 	{
 		Scripts.levelScript.EnemyTalk("Cherub", "CherubFire", base.gameObject, true);
-		GameObject gameObject = Loader.LoadGameObject("Shared", "Projectiles/Projectile_ArrowBig_Prefab");
-		gameObject.layer = LayerMask.NameToLayer("Throwable");
-		gameObject.transform.position = this.pRightHand.position;
+		GameObject arrow = Loader.LoadGameObject("Shared", "Projectiles/Projectile_ArrowBig_Prefab");
+		arrow.layer = LayerMask.NameToLayer("Throwable");
+		arrow.transform.position = this.pRightHand.position;
 		// Aims one unit above the player's pivot, from the hand bone.
-		Vector3 vector = this.pPlayerGO.transform.position + Vector3.up - this.pRightHand.position;
-		vector.Normalize();
+		Vector3 aimDirection = this.pPlayerGO.transform.position + Vector3.up - this.pRightHand.position;
+		aimDirection.Normalize();
 		// A miss roll against pFireAccuracy adds a small random offset of 0.01 to 0.05 to the unit
 		// direction.
 		if (UnityEngine.Random.value > this.pFireAccuracy)
 		{
-			vector += UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.01f, 0.05f);
+			aimDirection += UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(0.01f, 0.05f);
 		}
 		// The extra 90 degree pitch makes the arrow prefab's up axis point along the flight
 		// direction, which is then passed as the arrow's heading.
-		gameObject.transform.rotation = Quaternion.LookRotation(vector) * Quaternion.Euler(90f, 0f, 0f);
-		gameObject.AddComponent<ArrowScript>().Initialize(this.pRangedDamage, gameObject.transform.up, this.pProjectile);
+		arrow.transform.rotation = Quaternion.LookRotation(aimDirection) * Quaternion.Euler(90f, 0f, 0f);
+		arrow.AddComponent<ArrowScript>().Initialize(this.pRangedDamage, arrow.transform.up, this.pProjectile);
 	}
 	public override void PlayTauntSound()
 	{
@@ -434,41 +433,41 @@ public class GiantCherubScript : EnemyScript
 		this.pHealth = -1f;
 		this.pDead = true;
 		Scripts.interfaceScript.DestroyMapIcon(base.gameObject);
-		GameObject gameObject = Loader.LoadGameObject("Cherub", "CherubGibs_Prefab");
-		if (gameObject != null)
+		GameObject gibs = Loader.LoadGameObject("Cherub", "CherubGibs_Prefab");
+		if (gibs != null)
 		{
-			gameObject.transform.position = this.pAnimMesh.transform.position;
-			gameObject.transform.rotation = this.pAnimMesh.transform.rotation * Quaternion.Euler(-90f, 180f, 0f);
-			gameObject.transform.localScale = new Vector3(this.pScale, this.pScale, this.pScale);
-			foreach (Transform transform in gameObject.transform)
+			gibs.transform.position = this.pAnimMesh.transform.position;
+			gibs.transform.rotation = this.pAnimMesh.transform.rotation * Quaternion.Euler(-90f, 180f, 0f);
+			gibs.transform.localScale = new Vector3(this.pScale, this.pScale, this.pScale);
+			foreach (Transform gib in gibs.transform)
 			{
-				transform.gameObject.layer = GameData.gibsLayer;
+				gib.gameObject.layer = GameData.gibsLayer;
 				// Each piece flies outward from the gib centre at six times its offset, plus a
 				// small upward and random kick.
-				transform.rigidbody.velocity = (transform.position - gameObject.transform.position) * 6f + Vector3.up * 1f + UnityEngine.Random.onUnitSphere * 2f;
-				transform.rigidbody.angularVelocity = UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(2f, 10f);
-				transform.rigidbody.angularDrag = 0.7f;
-				transform.rigidbody.drag = 0.7f;
-				transform.gameObject.AddComponent<ConstantForce>().force = Vector3.down * 300f;
-				transform.rigidbody.interpolation = RigidbodyInterpolation.Interpolate;
-				transform.collider.material = Loader.LoadPhysicMaterial("Shared", "Gibs_PhysicMaterial");
+				gib.rigidbody.velocity = (gib.position - gibs.transform.position) * 6f + Vector3.up * 1f + UnityEngine.Random.onUnitSphere * 2f;
+				gib.rigidbody.angularVelocity = UnityEngine.Random.onUnitSphere * UnityEngine.Random.Range(2f, 10f);
+				gib.rigidbody.angularDrag = 0.7f;
+				gib.rigidbody.drag = 0.7f;
+				gib.gameObject.AddComponent<ConstantForce>().force = Vector3.down * 300f;
+				gib.rigidbody.interpolation = RigidbodyInterpolation.Interpolate;
+				gib.collider.material = Loader.LoadPhysicMaterial("Shared", "Gibs_PhysicMaterial");
 				// Colliders go after 2 to 2.5 s, before the whole gib object is removed at 3 s.
-				UnityEngine.Object.Destroy(transform.collider, 2f + UnityEngine.Random.Range(0f, 0.5f));
-				GameObject gameObject2 = Loader.LoadGameObject("Shared", "Effects/BloodGibBig1");
-				gameObject2.transform.parent = transform;
-				gameObject2.transform.localPosition = Vector3.zero;
-				UnityEngine.Object.Destroy(gameObject2, gameObject2.particleSystem.duration);
+				UnityEngine.Object.Destroy(gib.collider, 2f + UnityEngine.Random.Range(0f, 0.5f));
+				GameObject blood = Loader.LoadGameObject("Shared", "Effects/BloodGibBig1");
+				blood.transform.parent = gib;
+				blood.transform.localPosition = Vector3.zero;
+				UnityEngine.Object.Destroy(blood, blood.particleSystem.duration);
 			}
-			UnityEngine.Object.Destroy(gameObject, 3f);
+			UnityEngine.Object.Destroy(gibs, 3f);
 		}
 		UnityEngine.Object.Destroy(this.pAnimMesh);
 		// With the rigidbody removed FixedUpdate returns early on pDead; DYING then only counts
 		// down pTimer and sinks the mesh.
 		UnityEngine.Object.Destroy(base.rigidbody);
-		Collider[] componentsInChildren = base.gameObject.GetComponentsInChildren<Collider>();
-		foreach (Collider o in componentsInChildren)
+		Collider[] colliders = base.gameObject.GetComponentsInChildren<Collider>();
+		foreach (Collider proxyCollider in colliders)
 		{
-			UnityEngine.Object.Destroy(o);
+			UnityEngine.Object.Destroy(proxyCollider);
 		}
 		Scripts.audioManager.PlaySFX("Misc/Gib" + UnityEngine.Random.Range(1, 3));
 		if (anApplyScore)
