@@ -411,7 +411,7 @@ public class CandyAppleCripScript : EnemyFloatScript
 				{
 					// The 3.0 here is a squared distance, about 1.73 units. It matches the hit
 					// check in ActualMeleeAttack, so a swing started here can land.
-					if (pDistToPlayerSQR <= 3.0f)
+					if (pDistToPlayerSQR <= pConstMeleeAttackRangeSQR)
 					{
 						StopMovement();
 						pOrientToPlayer = true;
@@ -576,7 +576,7 @@ public class CandyAppleCripScript : EnemyFloatScript
 	{
 		GameObject aSubMachineGunMuzzles = Loader.LoadGameObject("Shared", "MuzzleFlashSubMachinegun");
 		
-		GameObject anUziBulletProp = (GameObject)Loader.LoadGameObject("Shared", "Projectiles/Projectile_UziBullet_Prefab");
+		GameObject anUziBulletProp = Loader.LoadGameObject("Shared", "Projectiles/Projectile_UziBullet_Prefab");
 		anUziBulletProp.layer = LayerMask.NameToLayer("Throwable");
 		
 		if (aRightGun)
@@ -627,7 +627,7 @@ public class CandyAppleCripScript : EnemyFloatScript
 	
 	void ActualMeleeAttack()
 	{
-		if (pDistToPlayerSQR <= 3.0f)
+		if (pDistToPlayerSQR <= pConstMeleeAttackRangeSQR)
 		{
 			float aHeightDiff = pPlayerGO.transform.position.y - transform.position.y;
 			// Melee only connects when the player is between 1.7 below and 2 times pScale above
@@ -799,7 +799,7 @@ public class CandyAppleCripScript : EnemyFloatScript
 			{
 				pAnimMesh.animation.CrossFade("DieBack", 0.1f);
 				
-				GameObject aBlood = (GameObject)Loader.LoadGameObject("Shared", "Effects/BloodHeadHit1");
+				GameObject aBlood = Loader.LoadGameObject("Shared", "Effects/BloodHeadHit1");
 				Transform aSpineTransform = pAnimMesh.transform.Find("CandyAppleCripRoot/CandyAppleCripBip/CandyAppleCripBip Pelvis/CandyAppleCripBip Spine/CandyAppleCripBip Neck");
 				aBlood.transform.parent = aSpineTransform;			
 				

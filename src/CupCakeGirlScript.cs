@@ -278,7 +278,7 @@ public class CupCakeGirlScript : EnemyFloatScript {
                 if( pCanSeePlayer && !pIsPlayerDead ) {
                     // A squared distance of 3 is about 1.73 units. This is the same threshold
                     // ActualMeleeAttack uses for a hit to land.
-                    if( pDistToPlayerSQR <= 3.000f ) {
+                    if( pDistToPlayerSQR <= pConstMeleeAttackRangeSQR ) {
                         StopMovement();
                         pOrientToPlayer = true;
                         pState = STATE.MELEEATTACK;
@@ -442,7 +442,7 @@ public class CupCakeGirlScript : EnemyFloatScript {
     {
         // Distance is read at the hit frame, not at swing start, so stepping away during the
         // wind-up avoids damage.
-        if( pDistToPlayerSQR <= 3.000f ) {
+        if( pDistToPlayerSQR <= pConstMeleeAttackRangeSQR ) {
             float aDelatHeight = pPlayerGO.transform.position.y - transform.position.y;
             // Vertical window in which a hit counts: 1.7 below up to 2 * pScale above. This stops
             // hits through floors or on ledges.

@@ -333,7 +333,7 @@ public class HuggyBearScript : EnemyFloatScript {
 				
 				// 3 is a squared distance, about 1.7 units; inside it the run turns into a melee
 				// attack.
-				if( pDistToPlayerSQR <= 3 )
+				if( pDistToPlayerSQR <= pConstMeleeAttackRangeSQR )
 				{
 					StopMovement();
 					pOrientToPlayer = true;
@@ -487,7 +487,7 @@ public class HuggyBearScript : EnemyFloatScript {
 	{
 		Scripts.levelScript.EnemyTalk("HuggyBear","HuggyBearFire"+UnityEngine.Random.Range(1,4),gameObject,true);
 		Scripts.audioManager.PlaySFX("HuggyBear","HuggyBearFireEffect",gameObject);
-		GameObject berry = Loader.LoadGameObject("Shared","Projectiles/Projectile_Berry_Prefab") as GameObject;
+		GameObject berry = Loader.LoadGameObject("Shared","Projectiles/Projectile_Berry_Prefab");
 		
 
 		berry.layer = LayerMask.NameToLayer("Throwable");
@@ -522,7 +522,7 @@ public class HuggyBearScript : EnemyFloatScript {
 	void ActualMeleeAttack()
 	{
 		// only damage if position is close to this enemy
-		if( pDistToPlayerSQR <= 3 )
+		if( pDistToPlayerSQR <= pConstMeleeAttackRangeSQR )
 		{
 			float yDiff = pPlayerGO.transform.position.y - transform.position.y;
 			// Vertical limits stop melee damage when the player is far above or below, scaled by

@@ -317,7 +317,7 @@ public class LeprechaunScript : EnemyFloatScript {
 				else if(pCanSeePlayer && !pIsPlayerDead) {
 					// 3.0 is a squared distance, about 1.73 units; melee starts here and
 					// ActualMeleeAttack uses the same reach.
-					if(pDistToPlayerSQR <= 3.0f) {
+					if(pDistToPlayerSQR <= pConstMeleeAttackRangeSQR) {
 						StopMovement();
 						pOrientToPlayer = true;						
 						pState = STATE.MELEEATTACK;
@@ -478,7 +478,7 @@ public class LeprechaunScript : EnemyFloatScript {
 	}
 
 	void ActualMeleeAttack() {
-		if(pDistToPlayerSQR <= 3.0f) {
+		if(pDistToPlayerSQR <= pConstMeleeAttackRangeSQR) {
 			float aYDiff = pPlayerGO.transform.position.y - transform.position.y;
 			// Damage also needs the player between 1.7 below and twice the scale above this foe's
 			// origin, so a player on a ledge above or below is not struck.
