@@ -140,7 +140,7 @@ public class TorbbitScript : EnemyFloatScript
                  {                     
                      // Squared distance 3 is about 1.73 units; the melee leave check further down
                      // uses 4, which is 2 units, and the gap stops flip-flopping between states.
-                     if (pDistToPlayerSQR <= 3)
+                     if (pDistToPlayerSQR <= pConstMeleeAttackRangeSQR)
                      {
                          StopMovement();
                          pOrientToPlayer = true;
@@ -266,7 +266,7 @@ public class TorbbitScript : EnemyFloatScript
 
     private void ActualMeleeAttack()
     {
-        if (pDistToPlayerSQR <= 3)
+        if (pDistToPlayerSQR <= pConstMeleeAttackRangeSQR)
         {
             float lPlayerHeightDiff = pPlayerGO.transform.position.y - transform.position.y;
             // The player must be between 1.7 below and 2 times scale above the enemy's origin for
@@ -329,7 +329,7 @@ public class TorbbitScript : EnemyFloatScript
         StopMovement();
         // Hit animations cycle through Hit1, Hit2, Hit3 in turn.
         pAnimMesh.animation.CrossFade("Hit" + (pNextHitAnim + 1), 0.05f);
-        pNextHitAnim = (pNextHitAnim = ++pNextHitAnim % 3);
+        pNextHitAnim = ++pNextHitAnim % 3;
         pHitTime = EnemyFloatScript.HITLENGTH;
         pState = STATE.HIT;
     }
@@ -342,9 +342,8 @@ public class TorbbitScript : EnemyFloatScript
             pAttackSound.enabled = false;   
         }
 
-        bool lEvadecontent;
         // The strafe animation is picked from which side of the enemy the evade point lies on.
-        if (lEvadecontent = DoEvasiveAction(transform.forward))
+        if (DoEvasiveAction(transform.forward))
         {
             Vector3 lEvadePosDiff = pEvasivePosition - transform.position;
             lEvadePosDiff.y = 0;
