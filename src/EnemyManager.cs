@@ -39,8 +39,8 @@ public class EnemyManager : MonoBehaviour {
 		pKillComboSizes = new List<DicEntry>();
 		// Only keys starting with KillCombo become tiers, so other settings in the same section,
 		// such as ComboTimeWindow, are left out.
-		foreach (KeyValuePair<string, DicEntry> a in Data.Shared["KillComboSettings"].d) {
-			if (a.Key.StartsWith("KillCombo")) { pKillComboSizes.Add(a.Value); }
+		foreach (KeyValuePair<string, DicEntry> setting in Data.Shared["KillComboSettings"].d) {
+			if (setting.Key.StartsWith("KillCombo")) { pKillComboSizes.Add(setting.Value); }
 		}
 		
 		var sorter = new SortOnKillSize();
@@ -81,7 +81,7 @@ public class EnemyManager : MonoBehaviour {
 		
 		// Every kill restarts the full window, so kills spaced closer than ComboTimeWindow keep
 		// extending one combo.
-		GameData.killComboCounterTimeLeft = (float)Data.Shared["KillComboSettings"].d["ComboTimeWindow"].f;
+		GameData.killComboCounterTimeLeft = Data.Shared["KillComboSettings"].d["ComboTimeWindow"].f;
 		GameData.currentKillComboCounter++;
 		// The HUD counter appears on the second kill in a window; a lone kill shows nothing and
 		// later earns no tier.
@@ -129,30 +129,30 @@ public class EnemyManager : MonoBehaviour {
 		if (GameData.player.playerScript.IsDead()) { return; }
 		
 		string model = Data.Shared["Enemies"].d[anEnemy].d["Model"].s;
-		GameObject pEnemy =  Loader.LoadGameObject(model, model + "Proxy_Prefab");
-		pEnemy.transform.position = aPosition;
-		pEnemy.transform.rotation = Quaternion.Euler(0, anAngle, 0);
+		GameObject tempEnemy =  Loader.LoadGameObject(model, model + "Proxy_Prefab");
+		tempEnemy.transform.position = aPosition;
+		tempEnemy.transform.rotation = Quaternion.Euler(0, anAngle, 0);
 		EnemyScript tempScript = null;
 		
 		// The enemy key is checked before the model, so one entry can get its own script while
 		// sharing a model with others.
 		switch (anEnemy) {
 			case "CherubGiantLevel5":
-				tempScript = pEnemy.AddComponent<GiantCherubScript>();
+				tempScript = tempEnemy.AddComponent<GiantCherubScript>();
 				break;
 				
 			default:
 				// Two models are also moved one unit down or up from the spawn point.
 				switch (model) {
-					case "Leprechaun": tempScript = pEnemy.AddComponent<LeprechaunScript>(); break;
-					case "Torbbit": tempScript = pEnemy.AddComponent<TorbbitScript>(); break;
-					case "CupCakeGirl": tempScript = pEnemy.AddComponent<CupCakeGirlScript>(); break;
-					case "Cherub": tempScript = pEnemy.AddComponent<CherubScript>(); break;
-					case "CandyAppleCrip": tempScript = pEnemy.AddComponent<CandyAppleCripScript>(); break;
-					case "HuggyBear": tempScript = pEnemy.AddComponent<HuggyBearScript>(); break;
-					case "GunnerBear": pEnemy.transform.position += Vector3.down; tempScript = pEnemy.AddComponent<GunnerBearScript>(); break;
-					case "Creampuff": tempScript = pEnemy.AddComponent<CreampuffScript>(); break;
-					case "EnemyGumShip": pEnemy.transform.position += Vector3.up; tempScript = pEnemy.AddComponent<EnemyGumShipScript>(); break;
+					case "Leprechaun": tempScript = tempEnemy.AddComponent<LeprechaunScript>(); break;
+					case "Torbbit": tempScript = tempEnemy.AddComponent<TorbbitScript>(); break;
+					case "CupCakeGirl": tempScript = tempEnemy.AddComponent<CupCakeGirlScript>(); break;
+					case "Cherub": tempScript = tempEnemy.AddComponent<CherubScript>(); break;
+					case "CandyAppleCrip": tempScript = tempEnemy.AddComponent<CandyAppleCripScript>(); break;
+					case "HuggyBear": tempScript = tempEnemy.AddComponent<HuggyBearScript>(); break;
+					case "GunnerBear": tempEnemy.transform.position += Vector3.down; tempScript = tempEnemy.AddComponent<GunnerBearScript>(); break;
+					case "Creampuff": tempScript = tempEnemy.AddComponent<CreampuffScript>(); break;
+					case "EnemyGumShip": tempEnemy.transform.position += Vector3.up; tempScript = tempEnemy.AddComponent<EnemyGumShipScript>(); break;
 					default: Debug.LogError("Unsupported enemy: " + model); return;
 				}
 				break;
@@ -161,7 +161,7 @@ public class EnemyManager : MonoBehaviour {
 		pActiveEnemies ++;
 		tempScript.Init(anEnemy, aWalkToPos);
 		enemyList.Add(tempScript);
-		pEnemy.transform.parent = pEnemyGroup.transform;
+		tempEnemy.transform.parent = pEnemyGroup.transform;
 		tempScript.associatedTrigger = anAssociatedTrigger;
 	}
 	
@@ -192,7 +192,7 @@ public class EnemyManager : MonoBehaviour {
 		
 		// Set up of enemy script
 		BossScript tempScript;
-		tempScript = (BossScript) tempEnemy.AddComponent<BossScript>();
+		tempScript = tempEnemy.AddComponent<BossScript>();
 		tempScript.Init("MotherShip", Vector3.zero);
 		return tempScript;
 	}
