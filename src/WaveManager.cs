@@ -37,8 +37,8 @@ public class WaveManager : MonoBehaviour {
 	private int pActualWave;
 
 	// Use this for initialization
-	public void Initialize (PickUpManager tPickUpManager) {
-		pPickUpManager = tPickUpManager;
+	public void Initialize (PickUpManager aPickUpManager) {
+		pPickUpManager = aPickUpManager;
 		
 		GameData.currentWave = 0;
 		pActualWave = 0;
@@ -70,14 +70,14 @@ public class WaveManager : MonoBehaviour {
 		// Only direct children of the level object are checked. Names are stored without their
 		// prefix, so Spawner_A becomes A and PickUp_B becomes B.
 		foreach ( Transform child in level.transform ) {
-			int indexOfColon = child.name.IndexOf( "Spawner_" );
-			if ( indexOfColon >= 0 ) {
+			int indexOfPrefix = child.name.IndexOf( "Spawner_" );
+			if ( indexOfPrefix >= 0 ) {
 				SpawnerScript thisSpawner = child.gameObject.AddComponent<SpawnerScript>();
 				pNameToSpawner.Add( child.name.Substring( 8 ), thisSpawner );
 			} 
 			else {
-				indexOfColon = child.name.IndexOf( "PickUp_" );
-				if ( indexOfColon >= 0 ) {
+				indexOfPrefix = child.name.IndexOf( "PickUp_" );
+				if ( indexOfPrefix >= 0 ) {
 					pNameToPickUpSpot.Add( child.name.Substring( 7 ), child );
 				}
 			}
