@@ -245,7 +245,7 @@ public class CherubScript : EnemyFloatScript {
                     // During the last second of a death older than 4 s, the mesh sinks from local
                     // y 0 toward -pFloatDist + 0.05. The lerp factor 5 - pTimer runs from 1 at
                     // pTimer 4 down to 0 at pTimer 5 and is clamped past that.
-                    float vNewAnimValue = Mathf.Lerp( 0f, -pFloatDist + .05f, 5f - (float)( pTimer ) );
+                    float vNewAnimValue = Mathf.Lerp( 0f, -pFloatDist + .05f, 5f - pTimer );
                     pAnimMesh.transform.localPosition = new Vector3( 0f, vNewAnimValue, 0f );
                 }
                 UpdateDeath();

@@ -264,7 +264,7 @@ public class GiantCherubScript : EnemyScript
 			break;
 		case GiantCherubScript.STATE.DYING:
 			this.pTimer -= Time.deltaTime;
-			if (this.pTimer <= 0.0)
+			if (this.pTimer <= 0f)
 			{
 				UnityEngine.Object.Destroy(base.gameObject);
 				return;
